@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 切换照明设备
+/// </summary>
+public class SwitchLight : MonoBehaviour
+{
+    public Sprite TurnOnImage;
+    public Sprite TurnOffImage;
+
+    bool isOn = false;
+    public void Awake()
+    {
+        // Starts on the "on" sprite because the light starts off; this sprite is the action
+        // offered.
+        GetComponent<Image>().sprite = TurnOnImage;
+    }
+
+    /// <summary>
+    /// 按钮触发
+    /// </summary>
+    public void SelectBtn()
+    {
+        // Flipped before the call, so a failed switch leaves isOn out of step with the icon.
+        isOn = !isOn;
+        if (UnitySingleton<ARManager>.Instance.SwitchFlash(isOn))
+        {
+            GetComponent<Image>().sprite = isOn ? TurnOffImage : TurnOnImage;
+        }
+    }
+}

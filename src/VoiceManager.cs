@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class VoiceManager : UnitySingleton<VoiceManager>
+{
+    [HideInInspector]
+    public AudioSource audioSource;    //组件
+    // Use this for initialization
+    void Start()
+    {
+        // The AudioSource exists only after Start, so playback calls before then find audioSource
+        // null.
+        audioSource = this.gameObject.AddComponent<AudioSource>();
+    }
+
+    //播放声音的
+    public void PlayVoice(AudioClip myClip)
+    {
+        // Stops the current sound even for a null clip. PlayAudio instead leaves current playback
+        // running when the clip is null.
+        audioSource.Stop();
+        if (myClip)
+        {
+            audioSource.clip = myClip;
+            audioSource.Play();
+
+        }
+
+    }
+
+    public void PauseVoice()
+    {
+        audioSource.Pause();
+    }
+    public void PauseStopVoice()
+    {
+        audioSource.Stop();
+    }
+    public void PlayAudio(AudioClip myClip)
+    {
+        if (myClip)
+        {
+            audioSource.clip = myClip;
+            audioSource.Play();
+
+        }
+
+    }
+}
