@@ -63,10 +63,11 @@ public class BookMainUIState : UGUIStateBehavier
     {
         gameObject.SetActive(true);
         // An accountType of 0 means no logged-in user; no shelf request is sent then and the shelf
-        // stays empty.
+        // shows the default books.
         if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
         {
             Debug.Log("nouser");
+            StartCoroutine(LoadDefaultBooks());
         }
         else
         {
@@ -422,6 +423,7 @@ public class BookMainUIState : UGUIStateBehavier
         Destroy(emptyBook);
         if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
         {
+            StartCoroutine(LoadDefaultBooks());
         }
         else
         {

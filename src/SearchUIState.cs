@@ -115,6 +115,7 @@ public class SearchUIState : UGUIStateBehavier {
 
                             bookObj.GetComponent<OneBook>().myBookInfo = oneBookInfo;
                             bookObj.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
+                            bookObj.GetComponent<OneBook>().ClickEvent = (bookId, userId) => OnClickOneBook(oneBookInfo);
                             searchBook.Add(bookObj.GetComponent<OneBook>());
 
                             //设置书籍状态

@@ -1,0 +1,237 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Vuforia;
+using cn.sharesdk.unity3d;
+using cn.SMSSDK.Unity;
+using RenderHeads.Media.AVProVideo.Demos;
+
+/// <summary>
+/// 程序入口：按第一个场景搭好对象（代码读取、又无法自动补齐的部分），然后交给控制台
+/// </summary>
+public static class StartScene
+{
+    public static void Main()
+    {
+        // 主摄像机
+        GameObject camera = Root("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<VuforiaBehaviour>();
+        Node("BackgroundCanvas", camera.transform).AddComponent<Canvas>();
+
+        // 管理器
+        Root("MainManager").AddComponent<MainManager>();
+        Root("BookDataManager").AddComponent<BookDataManager>();
+        Root("DataStatisticsManager").AddComponent<DataStatisticsManager>();
+        UIManager ui = Root("UIManager").AddComponent<UIManager>();
+        GameObject sms = Root("SMSManager");
+        sms.AddComponent<SMSSDK>();
+        sms.AddComponent<SMSManager>();
+        GameObject share = Root("ShareSDKManager");
+        share.AddComponent<ShareSDK>();
+        share.AddComponent<ShareSDKManager>();
+        Root("AssetBundleManager").AddComponent<AssetBundleManager>();
+        Root("VoiceManager").AddComponent<VoiceManager>();
+        Root("RotateControl").AddComponent<RotateControl>();
+
+        // 识别与模型
+        ARManager ar = Root("ARManager").AddComponent<ARManager>();
+        ar.ImageTargetParentNode = Node("ImageTargets", ar.transform).transform;
+        ar.canvasNode = Node("ModelRoot", ar.transform).transform;
+        GameObject quad = Node("Quad", ar.canvasNode);
+        quad.AddComponent<MeshRenderer>();
+        quad.SetActive(false);
+        ar.explosiveParticle = Node("ExplosiveParticle", ar.transform);
+        ar.explosiveParticle.SetActive(false);
+        ar.chapterGo = Template("Chapter", typeof(Toggle), typeof(PublisherState));
+        ar.sectionHolder = Template("SectionHolder");
+        ar.catalogueBtn = Template("CatalogueBtn", typeof(Button));
+        Node("Text", ar.catalogueBtn.transform).AddComponent<Text>();
+
+        // 界面：CheckUpdateUIState 最先唤醒，它创建状态机
+        GameObject canvas = Root("Canvas");
+        Transform c = canvas.transform;
+        ui.myCheckUpdateUIState = State<CheckUpdateUIState>(c);
+        State<FirstTeaching>(c);
+        ui.myLoginUIState = State<LoginUIState>(c);
+        ui.myLoginUIState.duihao = Marks(ui.myLoginUIState.transform, 2);
+        ui.mySMSUIState = State<SMSUIState>(c);
+        ui.mySMSUIState.duihao = Marks(ui.mySMSUIState.transform, 2);
+        ui.myRegisterUIState = State<RegisterUIState>(c);
+        ui.myRegisterUIState.duihao = Marks(ui.myRegisterUIState.transform, 3);
+        ui.myModifyPassUIState = State<ModifyPassUIState>(c);
+        ui.myModifyPassUIState.duihao = Marks(ui.myModifyPassUIState.transform, 2);
+        ui.myAgreementUIState = State<AgreementUIState>(c);
+        State<ChargeAgreementUIState>(c);
+        ui.myOrangeIntroUIState = State<OrangeIntroUIState>(c);
+
+        GameObject bookItem = Template("BookItem", typeof(Button), typeof(OneBook));
+        ui.myHomePageState = State<HomePageState>(c);
+        ui.myHomePageState.oneBookPre = bookItem;
+        ui.myBookMainUIState = State<BookMainUIState>(c);
+        ui.myBookMainUIState.oneBookPre = bookItem;
+        ui.myBookMainUIState.oneBookEmpty = Template("EmptyBookItem", typeof(Button), typeof(OneBook));
+        LocalBookPanel localBookPanel = Node("LocalBookPanel", ui.myBookMainUIState.transform).AddComponent<LocalBookPanel>();
+        localBookPanel.oneBookPre = bookItem;
+        localBookPanel.gameObject.SetActive(false);
+        ui.myBookMainUIState.localBookPanel = localBookPanel.gameObject;
+        ui.myStoreUIState = State<StoreUIState>(c);
+        ui.myStoreUIState.oneBookPre = bookItem;
+        ui.myStoreUIState.publisher = Template("Publisher", typeof(Toggle), typeof(PublisherState));
+        ui.myStoreUIState.publisherContentHolder = Template("PublisherHolder");
+        ui.mySearchUIState = State<SearchUIState>(c);
+        ui.mySearchUIState.oneBookPre = bookItem;
+        ui.mySearchUIState.searchInput = InputText(ui.mySearchUIState.transform, "SearchInput");
+        ui.myBookDetailUIState = State<BookDetailUIState>(c);
+        ui.myBookDetailUIState.toggles = new Toggle[3];
+        string[] tabs = { "Content", "Course", "Author" };
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            ui.myBookDetailUIState.toggles[i] = Node(tabs[i], ui.myBookDetailUIState.transform).AddComponent<Toggle>();
+        }
+        ui.myDownloadHintUIState = State<DownloadHintUIState>(c);
+        ui.myUserUIState = State<UserUIState>(c);
+        ui.myPersonalCenterState = State<PersonalCenterState>(c);
+        ui.myAPPSettingUIState = State<APPSettingUIState>(c);
+        ui.myRechargepageState = State<RechargepageState>(c);
+        ui.myRechargepageState.name = "RechargepagePanel";
+        ui.myRechargepageState.toggles = new Toggle[4];
+        for (int i = 0; i < ui.myRechargepageState.toggles.Length; i++)
+        {
+            GameObject toggle = Node("Recharge" + (i + 1), ui.myRechargepageState.transform);
+            toggle.AddComponent<PayInfo>();
+            ui.myRechargepageState.toggles[i] = toggle.AddComponent<Toggle>();
+        }
+        ui.myRechargeUIState = State<MyRechargeUIState>(c);
+        ui.myRechargeUIState.oneChargePre = Template("ChargePayItem", typeof(OneChargePay));
+        ui.myBuyUIState = State<MyBuyUIState>(c);
+        ui.myBuyUIState.oneBuyPre = Template("ChargeBuyItem", typeof(OneChargeBuy));
+        ui.myViewState = State<MyViewUIState>(c);
+        ui.myViewState.oneBookPre = bookItem;
+        ui.myFeedbackUISate = State<FeedbackUIState>(c);
+        ui.mySchoolUIState = State<SchoolDistrictUIState>(c);
+        ui.mySchoolUIState.oneBookPre = bookItem;
+        ui.myActiveBookUIState = State<ActiveBookUIState>(c);
+
+        ui.myScanUIState = State<ScanUIState>(c);
+        ar.scanPage = Node("ScanPage", ui.myScanUIState.transform);
+        ui.mySelectImageUIState = State<SelectImageUIState>(c);
+        ui.mySelectImageUIState.contentNode = Node("Content", ui.mySelectImageUIState.transform).GetComponent<RectTransform>();
+        ar.catalogueParent = ui.mySelectImageUIState.contentNode.gameObject;
+        ui.myScanLoginUIState = State<ScanLoginUIState>(c);
+        GameObject deviceCamera = new GameObject("DeviceCamera");
+        deviceCamera.SetActive(false);
+        ui.myScanLoginUIState.e_DeviceController = deviceCamera.AddComponent<DeviceCameraController>();
+        State<ObbetiaARUIState>(c);
+
+        // AR 页面
+        ARPage arPage = Node("ARPage", c).AddComponent<ARPage>();
+        ar.myARPage = arPage.gameObject;
+        arPage.dropShadowBtn = Node("dropShadowBtn", arPage.transform).AddComponent<Button>();
+        arPage.dropShadowBtn.gameObject.AddComponent<Animator>();
+        arPage.principleBtn = Template("PrincipleBtn", typeof(Button));
+        arPage.DropShadowChoiceBtn = new Button[3];
+        for (int i = 0; i < arPage.DropShadowChoiceBtn.Length; i++)
+        {
+            arPage.DropShadowChoiceBtn[i] = Node("DropShadowChoiceBtn" + (i + 1), arPage.transform).AddComponent<Button>();
+            Node("Image", arPage.DropShadowChoiceBtn[i].transform).SetActive(false);
+        }
+        Node("AssembleParent", arPage.transform).AddComponent<AssembleParent>().gameObject.SetActive(false);
+        GameObject anyCutting = Node("AnyCuttingParent", arPage.transform);
+        string[] sliders = { "RotateX", "RotateY", "RotateZ", "PositionZ" };
+        foreach (string slider in sliders)
+        {
+            GameObject go = Node(slider, anyCutting.transform);
+            go.AddComponent<Slider>().value = 0.5f;
+            Node("Background", go.transform).SetActive(false);
+            Node("Fill Area", go.transform).SetActive(false);
+            go.AddComponent<SliderDragModel>();
+        }
+        GameObject views = Node("ViewButtons", anyCutting.transform);
+        views.AddComponent<Animator>();
+        arPage.viewButImageFrame = new GameObject[6];
+        for (int i = 0; i < arPage.viewButImageFrame.Length; i++)
+        {
+            GameObject viewBtn = Node("ViewBtn" + (i + 1), views.transform);
+            viewBtn.AddComponent<Button>();
+            viewBtn.SetActive(false);
+            arPage.viewButImageFrame[i] = Node("Frame", viewBtn.transform);
+        }
+        anyCutting.SetActive(false);
+        Node("PlayVideoParent", arPage.transform).AddComponent<VCR>().gameObject.SetActive(false);
+        ar.subPage = Node("SubPage", c).AddComponent<SubPage>().gameObject;
+        Node("BackBtn", ar.subPage.transform).AddComponent<Button>();
+
+        ui.myTipsPnael = Node("TipsPnael", c).AddComponent<TipsPnael>();
+        ui.myTipsPnael.tipPre = Template("Tip", typeof(Tip));
+
+        // 按创建顺序激活，然后交给控制台
+        foreach (GameObject root in roots)
+        {
+            root.SetActive(true);
+        }
+        EngineLoop.Run();
+    }
+
+    static System.Collections.Generic.List<GameObject> roots = new System.Collections.Generic.List<GameObject>();
+
+    /// <summary>
+    /// 场景根节点，先不激活，设置好后按创建顺序激活
+    /// </summary>
+    static GameObject Root(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        roots.Add(go);
+        return go;
+    }
+
+    static GameObject Node(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static T State<T>(Transform canvas) where T : Component
+    {
+        return Node(typeof(T).Name, canvas).AddComponent<T>();
+    }
+
+    /// <summary>
+    /// 预制体模板，放在不激活的 Prefabs 下
+    /// </summary>
+    static GameObject Template(string name, params System.Type[] components)
+    {
+        GameObject go = Node(name, EngineLoop.PrefabHolder.transform);
+        foreach (System.Type type in components)
+        {
+            go.AddComponent(type);
+        }
+        return go;
+    }
+
+    /// <summary>
+    /// 输入框的对号
+    /// </summary>
+    static GameObject[] Marks(Transform parent, int count)
+    {
+        GameObject[] marks = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            marks[i] = Node("duihao" + (i + 1), parent);
+            marks[i].SetActive(false);
+        }
+        return marks;
+    }
+
+    /// <summary>
+    /// 输入框及其显示文字，返回显示文字
+    /// </summary>
+    static Text InputText(Transform parent, string name)
+    {
+        InputField input = Node(name, parent).AddComponent<InputField>();
+        input.textComponent = Node("Text", input.transform).AddComponent<Text>();
+        return input.textComponent;
+    }
+}

@@ -1,0 +1,97 @@
+// Stand-in for the MobTech SMSSDK plug-in (SMS verification codes); the SMS the phone would receive is printed (not the real plug-in).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace cn.SMSSDK.Unity
+{
+    public enum CodeType
+    {
+        Register_Verification_CodeType = 0
+    }
+
+    // The receiver of the SDK's answers.
+    public interface SMSSDKHandler
+    {
+        void onComplete(int action, object resp);
+        void onError(int action, object resp);
+    }
+
+    // The contact details of the device's user (nothing is read here).
+    public class UserInfo
+    {
+    }
+
+    public class SMSSDK : MonoBehaviour
+    {
+        const int GetCodeAction = 1, CommitCodeAction = 2;
+
+        public string appKey;
+        public string appSerect;
+
+        // The last code sent to each phone ("zone phone"), kept by the SMS service.
+        static readonly Dictionary<string, string> lastCodes = new Dictionary<string, string>();
+        static readonly System.Random random = new System.Random();
+
+        bool initialised;
+        SMSSDKHandler handler;
+
+        public void init(string appKey, string appSecret, bool isWarn)
+        {
+            initialised = true;
+        }
+
+        public void setHandler(SMSSDKHandler h)
+        {
+            handler = h;
+        }
+
+        // Sends a new random 4-digit code to the phone (printed as the SMS it receives); answers on a later frame.
+        public void getCode(CodeType type, string phoneNumber, string zone, string tempCode)
+        {
+            if (!initialised)
+            {
+                Answer(GetCodeAction, false, "{\"error\":\"SMSSDK is not initialised\"}");
+                return;
+            }
+            string code = random.Next(1000, 10000).ToString();
+            lock (lastCodes) lastCodes[Key(zone, phoneNumber)] = code;
+            Debug.Log("SMS to " + phoneNumber + ": your code is " + code);
+            Answer(GetCodeAction, true, "{\"phone\":\"" + phoneNumber + "\",\"zone\":\"" + zone + "\"}");
+        }
+
+        // Checks the code against the last one sent to the phone; answers on a later frame.
+        public void commitCode(string phoneNumber, string zone, string code)
+        {
+            if (!initialised)
+            {
+                Answer(CommitCodeAction, false, "{\"error\":\"SMSSDK is not initialised\"}");
+                return;
+            }
+            string last;
+            lock (lastCodes) lastCodes.TryGetValue(Key(zone, phoneNumber), out last);
+            if (last != null && last == code) Answer(CommitCodeAction, true, "{\"phone\":\"" + phoneNumber + "\",\"zone\":\"" + zone + "\"}");
+            else Answer(CommitCodeAction, false, "{\"error\":\"wrong verification code\"}");
+        }
+
+        static string Key(string zone, string phone) => (zone ?? "") + " " + (phone ?? "");
+
+        void Answer(int action, bool ok, string resp)
+        {
+            SMSSDKHandler h = handler;
+            PendingWork.Begin();
+            EngineLoop.RunOnMainThread(() =>
+            {
+                try
+                {
+                    if (h == null) return;
+                    if (ok) h.onComplete(action, resp);
+                    else h.onError(action, resp);
+                }
+                finally
+                {
+                    PendingWork.End();
+                }
+            });
+        }
+    }
+}
