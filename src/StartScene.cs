@@ -36,6 +36,7 @@ public static class StartScene
 
         // 识别与模型
         ARManager ar = Root("ARManager").AddComponent<ARManager>();
+        ar.myVuforiaCom = camera.GetComponent<VuforiaBehaviour>();
         ar.ImageTargetParentNode = Node("ImageTargets", ar.transform).transform;
         ar.canvasNode = Node("ModelRoot", ar.transform).transform;
         GameObject quad = Node("Quad", ar.canvasNode);
@@ -133,7 +134,7 @@ public static class StartScene
         arPage.DropShadowChoiceBtn = new Button[3];
         for (int i = 0; i < arPage.DropShadowChoiceBtn.Length; i++)
         {
-            arPage.DropShadowChoiceBtn[i] = Node("DropShadowChoiceBtn" + (i + 1), arPage.transform).AddComponent<Button>();
+            arPage.DropShadowChoiceBtn[i] = Node("DropShadowChoiceBtn" + (i + 1), arPage.dropShadowBtn.transform).AddComponent<Button>();
             Node("Image", arPage.DropShadowChoiceBtn[i].transform).SetActive(false);
         }
         Node("AssembleParent", arPage.transform).AddComponent<AssembleParent>().gameObject.SetActive(false);

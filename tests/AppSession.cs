@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Backend;
 using Xunit;
 
@@ -16,6 +18,11 @@ public sealed class AppSession : IDisposable
 {
     public BackendServer Server { get; }
     public string Dir { get; }
+    public string Persistent => Path.Combine(Dir, "persistent");
+
+    Process process;
+    readonly StringBuilder output = new StringBuilder();
+    int read;
 
     public AppSession()
     {
@@ -35,11 +42,10 @@ public sealed class AppSession : IDisposable
         });
     }
 
-    /// <summary>Starts the app, types the commands, ends its input and returns all it printed.</summary>
-    public string Run(params string[] commands)
+    /// <summary>Starts the app (again, on the same phone data) and returns what start-up printed.</summary>
+    public string Start()
     {
-        string app = typeof(StartScene).Assembly.Location;
-        var info = new ProcessStartInfo("dotnet", "\"" + app + "\"")
+        var info = new ProcessStartInfo("dotnet", "\"" + typeof(StartScene).Assembly.Location + "\"")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
@@ -48,26 +54,64 @@ public sealed class AppSession : IDisposable
             WorkingDirectory = Dir,
         };
         info.Environment["UNITY_HOSTS"] = Path.Combine(Dir, "hosts.txt");
-        info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(Dir, "persistent");
+        info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Persistent;
         info.Environment["UNITY_DATA_PATH"] = Path.Combine(Dir, "data");
-        using var process = Process.Start(info);
-        var error = process.StandardError.ReadToEndAsync();
-        var output = process.StandardOutput.ReadToEndAsync();
+        process = Process.Start(info);
+        process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); Monitor.PulseAll(output); } };
+        process.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); Monitor.PulseAll(output); } };
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        return Do();
+    }
+
+    /// <summary>Runs the commands, each once the previous one has settled, and returns what they printed.</summary>
+    public string Do(params string[] commands)
+    {
         foreach (string command in commands)
         {
             process.StandardInput.WriteLine(command);
         }
+        process.StandardInput.WriteLine("show __sync__");
+        lock (output)
+        {
+            var limit = Stopwatch.StartNew();
+            while (output.ToString(read, output.Length - read).IndexOf("\n--", StringComparison.Ordinal) < 0)
+            {
+                if (process.HasExited || limit.Elapsed.TotalSeconds > 120)
+                {
+                    throw new Exception("the app stopped answering:\n" + output.ToString(read, output.Length - read));
+                }
+                Monitor.Wait(output, 200);
+            }
+            string text = output.ToString(read, output.Length - read);
+            read = output.Length;
+            return text;
+        }
+    }
+
+    /// <summary>Ends the app's input and returns what it printed until it ended.</summary>
+    public string Quit()
+    {
         process.StandardInput.Close();
-        if (!process.WaitForExit(180000))
+        if (!process.WaitForExit(60000))
         {
             process.Kill(true);
-            throw new TimeoutException("the app did not end: " + output.Result);
         }
-        return output.Result + error.Result;
+        process.WaitForExit();
+        lock (output)
+        {
+            string text = output.ToString(read, output.Length - read);
+            read = output.Length;
+            return text;
+        }
     }
 
     public void Dispose()
     {
+        if (process != null && !process.HasExited)
+        {
+            process.Kill(true);
+        }
         Server.Stop();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }

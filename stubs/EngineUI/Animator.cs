@@ -113,36 +113,42 @@ namespace UnityEngine
             foreach (AnimEvent e in state.events.OrderBy(e => e.time).ToArray())
             {
                 if (e.time < from || e.time > to || (!inclusive && e.time == to)) continue;
-                gameObject.SendMessage(e.function, Argument(e));
+                if (!Argument(e, out object arg))
+                {
+                    Debug.LogError("AnimationEvent '" + e.function + "' on animation '" + state.name + "' has no receiver! Are you missing a component?");
+                    continue;
+                }
+                gameObject.SendMessage(e.function, arg);
                 if (plays != play || !gameObject.activeInHierarchy || !enabled) return false;
             }
             return true;
         }
 
-        // The event's parameter as the receiving method takes it: nothing, a string, a float or an int.
-        object Argument(AnimEvent e)
+        // The event's parameter as the receiving method takes it: nothing, a string, a float or an int;
+        // false when no script on the object has the method.
+        bool Argument(AnimEvent e, out object arg)
         {
+            arg = null;
             foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
             {
                 MethodInfo m = LifeCycle.Methods(mb.GetType(), e.function).FirstOrDefault(x => x.GetParameters().Length <= 1);
                 if (m == null) continue;
-                ParameterInfo[] ps = m.GetParameters();
-                if (ps.Length == 0) return null;
-                Type t = ps[0].ParameterType;
+                if (m.GetParameters().Length == 0) return true;
+                Type t = m.GetParameters()[0].ParameterType;
                 string p = e.parameter ?? "";
                 float.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out float f);
-                if (t == typeof(string)) return p;
-                if (t == typeof(float)) return f;
-                if (t == typeof(int)) return int.TryParse(p, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : (int)f;
-                return null;
+                if (t == typeof(string)) arg = p;
+                else if (t == typeof(float)) arg = f;
+                else if (t == typeof(int)) arg = int.TryParse(p, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : (int)f;
+                return true;
             }
-            return null;
+            return false;
         }
 
         internal override string Describe()
         {
             var parts = new List<string>();
-            if (current != null) parts.Add(current + " " + time.ToString("0.0", CultureInfo.InvariantCulture) + "s");
+            if (current != null) parts.Add(current + " " + time.ToString("0.0", CultureInfo.InvariantCulture) + "s" + (running && playSpeed == 0 ? " paused" : ""));
             parts.AddRange(bools.Where(b => b.Value).Select(b => b.Key));
             return parts.Count == 0 ? null : "[anim " + string.Join(" ", parts) + "]";
         }

@@ -43,11 +43,16 @@ namespace UnityEngine
             get { return (Material[])m_Materials.Clone(); }
             set { m_Materials = value ?? new Material[0]; }
         }
+
+        internal override string Describe() => m_Enabled ? null : "[hidden]";
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class Canvas : Behaviour { }
+    public class Canvas : Behaviour
+    {
+        internal override string Describe() => enabled ? null : "[hidden]";
+    }
 
     [Flags]
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
