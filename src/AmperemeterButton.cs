@@ -28,12 +28,13 @@ public class AmperemeterButton : MonoBehaviour
     private void OnEnable()
     {
         // Adding in OnEnable and removing in OnDisable keeps exactly one BackBut listener while
-        // this object is enabled; it relies on subPage's first child Button being the back button.
-        UnitySingleton<ARManager>.Instance.subPage.GetComponentInChildren<Button>().onClick.AddListener(BackBut);//可以移入Start里面
+        // this object is enabled; it relies on subPage's first child Button being the back button,
+        // looked up with includeInactive because subPage is hidden while the model is shown.
+        UnitySingleton<ARManager>.Instance.subPage.GetComponentInChildren<Button>(true).onClick.AddListener(BackBut);//可以移入Start里面
     }
     private void OnDisable()
     {
-        UnitySingleton<ARManager>.Instance.subPage.GetComponentInChildren<Button>().onClick.RemoveListener(BackBut);//可以移入Start里面
+        UnitySingleton<ARManager>.Instance.subPage.GetComponentInChildren<Button>(true).onClick.RemoveListener(BackBut);//可以移入Start里面
     }
     private void AnimationButtonOnClick(Button btn)
     {

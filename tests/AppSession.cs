@@ -89,6 +89,14 @@ public sealed class AppSession : IDisposable
         }
     }
 
+    /// <summary>Logs in on the login screen with a phone the screen lets in without an SMS code.</summary>
+    public string Login(string phone = "10000000001")
+    {
+        return Do("type Canvas/LoginUIState/phoneNumInput " + phone, "send Canvas/LoginUIState PhoneNumInputEnd",
+            "type Canvas/LoginUIState/smsCodeInput 0000", "send Canvas/LoginUIState SmsCodeInputEnd",
+            "click Canvas/LoginUIState/LoginBtn");
+    }
+
     /// <summary>Ends the app's input and returns what it printed until it ended.</summary>
     public string Quit()
     {

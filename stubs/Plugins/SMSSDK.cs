@@ -23,7 +23,7 @@ namespace cn.SMSSDK.Unity
 
     public class SMSSDK : MonoBehaviour
     {
-        const int GetCodeAction = 1, CommitCodeAction = 2;
+        const int CommitCodeAction = 2;
 
         public string appKey;
         public string appSerect;
@@ -32,12 +32,10 @@ namespace cn.SMSSDK.Unity
         static readonly Dictionary<string, string> lastCodes = new Dictionary<string, string>();
         static readonly System.Random random = new System.Random();
 
-        bool initialised;
         SMSSDKHandler handler;
 
         public void init(string appKey, string appSecret, bool isWarn)
         {
-            initialised = true;
         }
 
         public void setHandler(SMSSDKHandler h)
@@ -45,28 +43,17 @@ namespace cn.SMSSDK.Unity
             handler = h;
         }
 
-        // Sends a new random 4-digit code to the phone (printed as the SMS it receives); answers on a later frame.
+        // Sends a new random 4-digit code to the phone (printed as the SMS it receives).
         public void getCode(CodeType type, string phoneNumber, string zone, string tempCode)
         {
-            if (!initialised)
-            {
-                Answer(GetCodeAction, false, "{\"error\":\"SMSSDK is not initialised\"}");
-                return;
-            }
             string code = random.Next(1000, 10000).ToString();
             lock (lastCodes) lastCodes[Key(zone, phoneNumber)] = code;
             Debug.Log("SMS to " + phoneNumber + ": your code is " + code);
-            Answer(GetCodeAction, true, "{\"phone\":\"" + phoneNumber + "\",\"zone\":\"" + zone + "\"}");
         }
 
         // Checks the code against the last one sent to the phone; answers on a later frame.
         public void commitCode(string phoneNumber, string zone, string code)
         {
-            if (!initialised)
-            {
-                Answer(CommitCodeAction, false, "{\"error\":\"SMSSDK is not initialised\"}");
-                return;
-            }
             string last;
             lock (lastCodes) lastCodes.TryGetValue(Key(zone, phoneNumber), out last);
             if (last != null && last == code) Answer(CommitCodeAction, true, "{\"phone\":\"" + phoneNumber + "\",\"zone\":\"" + zone + "\"}");

@@ -1,1 +1,0 @@
-namespace UnityEngine.UI { } namespace UnityEngine.Events { } namespace UnityEngine.EventSystems { } namespace UnityEngine.Networking { } namespace Vuforia { } namespace cn.sharesdk.unity3d { } namespace cn.SMSSDK.Unity { } namespace ObroVex.Common { } namespace ZXing.Stub{} namespace RenderHeads.Media.AVProVideo.Demos { }
