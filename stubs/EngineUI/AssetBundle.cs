@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's AssetBundle (not the real engine): a zip of named entries (see the team plan):
+// Stand-in for the Unity engine's AssetBundle (not the real engine): a zip of named entries (see README):
 // plain entries load as TextAssets, "<name>.prefab" entries as prefab templates.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's prefab deserialization (not the real engine): builds a GameObject template
-// from the prefab JSON of the stand-in bundle format (see the team plan).
+// from the prefab JSON of the stand-in bundle format (see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;
