@@ -588,5 +588,13 @@ public class LoginUIState : UGUIStateBehavier {
     {
         UIFSM.Trigger("ReadAgreement");
     }
+    /// <summary>
+    /// 点击注册按钮
+    /// </summary>
+    public void Onclick_RegisterBtn()
+    {
+        UnitySingleton<MainManager>.Instance.smsState = SMSTypeState.Register;
+        UIFSM.Trigger("OpenSMS");
+    }
     #endregion
 }

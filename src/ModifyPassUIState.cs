@@ -24,7 +24,7 @@ public class ModifyPassUIState : UGUIStateBehavier {
         UIFSM.State("ModifyPassUIState")
             .On("BackToMain").Enter("LoginUIState")
             .On("ModifySuccess").Enter("BookMainUIState")
-            .On("BackToBook").PopToTarget("BookMainUIState");
+            .On("BackToBook").PopToTarget("UserUIState");
         backBtn.onClick.AddListener(Onclick_BackToMain);
         confirmBtn.onClick.AddListener(Onclick_ConfirmBtn);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -19,7 +20,10 @@ public sealed class AppSession : IDisposable
     public BackendServer Server { get; }
     public string Dir { get; }
     public string Persistent => Path.Combine(Dir, "persistent");
+    /// <summary>Settings of the engine stand-in (environment variables) for the next start.</summary>
+    public Dictionary<string, string> Settings { get; } = new Dictionary<string, string>();
 
+    const string Sync = "console: no object __sync__";
     Process process;
     readonly StringBuilder output = new StringBuilder();
     int read;
@@ -56,6 +60,10 @@ public sealed class AppSession : IDisposable
         info.Environment["UNITY_HOSTS"] = Path.Combine(Dir, "hosts.txt");
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = Persistent;
         info.Environment["UNITY_DATA_PATH"] = Path.Combine(Dir, "data");
+        foreach (var setting in Settings)
+        {
+            info.Environment[setting.Key] = setting.Value;
+        }
         process = Process.Start(info);
         process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); Monitor.PulseAll(output); } };
         process.ErrorDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); Monitor.PulseAll(output); } };
@@ -75,7 +83,7 @@ public sealed class AppSession : IDisposable
         lock (output)
         {
             var limit = Stopwatch.StartNew();
-            while (output.ToString(read, output.Length - read).IndexOf("\n--", StringComparison.Ordinal) < 0)
+            while (output.ToString(read, output.Length - read).IndexOf(Sync, StringComparison.Ordinal) < 0)
             {
                 if (process.HasExited || limit.Elapsed.TotalSeconds > 120)
                 {
