@@ -422,6 +422,7 @@ public class BookDetailUIState : UGUIStateBehavier
 		form.AddField("bookId", UnitySingleton<MainManager>.Instance.curBookId);
 		// Sends the toggle's state after the click: "1" to favourite, "0" to remove.
 		form.AddField("status", collectToggle.isOn ? "1" : "0");
+		UnitySingleton<MainManager>.Instance.curBookInfo.collect = collectToggle.isOn;
 		Debug.Log(UnitySingleton<MainManager>.Instance.myUser.userId);
 		Debug.Log(UnitySingleton<MainManager>.Instance.curBookId);
 		WWW www = new WWW(MainManager.myBookCollecctUrl, form);

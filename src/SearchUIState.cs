@@ -111,6 +111,11 @@ public class SearchUIState : UGUIStateBehavier {
                             oneBookInfo.recommendationDegree = int.Parse((string)book["heat"]);
                             oneBookInfo.author = (string)book["author"];
                             oneBookInfo.bookDes = (string)book["bookDes"];
+                            oneBookInfo.heatCount = (string)book["heat"];
+                            oneBookInfo.pricePoint = (string)book["price"];
+                            oneBookInfo.contentIntro = (string)book["contentIntro"];
+                            oneBookInfo.authorIntro = (string)book["authorIntro"];
+                            oneBookInfo.courseOutline = (string)book["courseOutline"];
                             oneBookInfo.downloadUrl = (string)book["downloadUrl"];
 
                             bookObj.GetComponent<OneBook>().myBookInfo = oneBookInfo;

@@ -33,17 +33,15 @@ public static class StartScene
         Root("AssetBundleManager").AddComponent<AssetBundleManager>();
         Root("VoiceManager").AddComponent<VoiceManager>();
         Root("RotateControl").AddComponent<RotateControl>();
+        Root("LoadHtmlManager").AddComponent<LoadHtmlManager>();
 
         // 识别与模型
         ARManager ar = Root("ARManager").AddComponent<ARManager>();
         ar.myVuforiaCom = camera.GetComponent<VuforiaBehaviour>();
         ar.ImageTargetParentNode = Node("ImageTargets", ar.transform).transform;
         ar.canvasNode = Node("ModelRoot", ar.transform).transform;
-        GameObject quad = Node("Quad", ar.canvasNode);
-        quad.AddComponent<MeshRenderer>();
-        quad.SetActive(false);
-        ar.explosiveParticle = Node("ExplosiveParticle", ar.transform);
-        ar.explosiveParticle.SetActive(false);
+        Node("Quad", ar.canvasNode, false).AddComponent<MeshRenderer>();
+        ar.explosiveParticle = Node("ExplosiveParticle", ar.transform, false);
         ar.chapterGo = Template("Chapter", typeof(Toggle), typeof(PublisherState));
         ar.sectionHolder = Template("SectionHolder");
         ar.catalogueBtn = Template("CatalogueBtn", typeof(Button));
@@ -67,14 +65,15 @@ public static class StartScene
         ui.myOrangeIntroUIState = State<OrangeIntroUIState>(c);
 
         GameObject bookItem = Template("BookItem", typeof(Button), typeof(OneBook));
+        bookItem.GetComponent<OneBook>().duihao = Node("duihao", bookItem.transform, false);
+        bookItem.GetComponent<OneBook>().activeGo = Node("activeGo", bookItem.transform, false);
         ui.myHomePageState = State<HomePageState>(c);
         ui.myHomePageState.oneBookPre = bookItem;
         ui.myBookMainUIState = State<BookMainUIState>(c);
         ui.myBookMainUIState.oneBookPre = bookItem;
         ui.myBookMainUIState.oneBookEmpty = Template("EmptyBookItem", typeof(Button), typeof(OneBook));
-        LocalBookPanel localBookPanel = Node("LocalBookPanel", ui.myBookMainUIState.transform).AddComponent<LocalBookPanel>();
+        LocalBookPanel localBookPanel = Node("LocalBookPanel", ui.myBookMainUIState.transform, false).AddComponent<LocalBookPanel>();
         localBookPanel.oneBookPre = bookItem;
-        localBookPanel.gameObject.SetActive(false);
         ui.myBookMainUIState.localBookPanel = localBookPanel.gameObject;
         ui.myStoreUIState = State<StoreUIState>(c);
         ui.myStoreUIState.oneBookPre = bookItem;
@@ -120,9 +119,7 @@ public static class StartScene
         ui.mySelectImageUIState.contentNode = Node("Content", ui.mySelectImageUIState.transform).GetComponent<RectTransform>();
         ar.catalogueParent = ui.mySelectImageUIState.contentNode.gameObject;
         ui.myScanLoginUIState = State<ScanLoginUIState>(c);
-        GameObject deviceCamera = new GameObject("DeviceCamera");
-        deviceCamera.SetActive(false);
-        ui.myScanLoginUIState.e_DeviceController = deviceCamera.AddComponent<DeviceCameraController>();
+        ui.myScanLoginUIState.e_DeviceController = Node("DeviceCamera", null, false).AddComponent<DeviceCameraController>();
         State<ObbetiaARUIState>(c);
 
         // AR 页面
@@ -135,17 +132,17 @@ public static class StartScene
         for (int i = 0; i < arPage.DropShadowChoiceBtn.Length; i++)
         {
             arPage.DropShadowChoiceBtn[i] = Node("DropShadowChoiceBtn" + (i + 1), arPage.dropShadowBtn.transform).AddComponent<Button>();
-            Node("Image", arPage.DropShadowChoiceBtn[i].transform).SetActive(false);
+            Node("Image", arPage.DropShadowChoiceBtn[i].transform, false);
         }
-        Node("AssembleParent", arPage.transform).AddComponent<AssembleParent>().gameObject.SetActive(false);
-        GameObject anyCutting = Node("AnyCuttingParent", arPage.transform);
+        Node("AssembleParent", arPage.transform, false).AddComponent<AssembleParent>();
+        GameObject anyCutting = Node("AnyCuttingParent", arPage.transform, false);
         string[] sliders = { "RotateX", "RotateY", "RotateZ", "PositionZ" };
         foreach (string slider in sliders)
         {
             GameObject go = Node(slider, anyCutting.transform);
             go.AddComponent<Slider>().value = 0.5f;
-            Node("Background", go.transform).SetActive(false);
-            Node("Fill Area", go.transform).SetActive(false);
+            Node("Background", go.transform, false);
+            Node("Fill Area", go.transform, false);
             go.AddComponent<SliderDragModel>();
         }
         GameObject views = Node("ViewButtons", anyCutting.transform);
@@ -153,13 +150,11 @@ public static class StartScene
         arPage.viewButImageFrame = new GameObject[6];
         for (int i = 0; i < arPage.viewButImageFrame.Length; i++)
         {
-            GameObject viewBtn = Node("ViewBtn" + (i + 1), views.transform);
+            GameObject viewBtn = Node("ViewBtn" + (i + 1), views.transform, false);
             viewBtn.AddComponent<Button>();
-            viewBtn.SetActive(false);
             arPage.viewButImageFrame[i] = Node("Frame", viewBtn.transform);
         }
-        anyCutting.SetActive(false);
-        Node("PlayVideoParent", arPage.transform).AddComponent<VCR>().gameObject.SetActive(false);
+        Node("PlayVideoParent", arPage.transform, false).AddComponent<VCR>();
         ar.subPage = Node("SubPage", c).AddComponent<SubPage>().gameObject;
         Node("BackBtn", ar.subPage.transform).AddComponent<Button>();
 
@@ -187,10 +182,11 @@ public static class StartScene
         return go;
     }
 
-    static GameObject Node(string name, Transform parent)
+    static GameObject Node(string name, Transform parent, bool active = true)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent, false);
+        go.SetActive(active);
         return go;
     }
 
@@ -220,8 +216,7 @@ public static class StartScene
         GameObject[] marks = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            marks[i] = Node("duihao" + (i + 1), parent);
-            marks[i].SetActive(false);
+            marks[i] = Node("duihao" + (i + 1), parent, false);
         }
         return marks;
     }
