@@ -33,11 +33,7 @@ static class ArBook
         }
     }
 
-    /// <summary>
-    /// Runs the commands to the end of the app and returns what each step printed ("|" ends a step). The
-    /// whole script is read through Quit: Do returns at the first "--", so after a show it would leave
-    /// the sync's "--" to end the next Do early.
-    /// </summary>
+    /// <summary>Runs the commands to the end of the app and returns what each step printed ("|" ends a step).</summary>
     public static string[] Steps(this AppSession app, params string[] commands)
     {
         string text = app.Do(commands.Select(c => c == "|" ? "show __step__" : c).ToArray()) + app.Quit();
@@ -390,6 +386,27 @@ public class ARModelScriptTests
         Assert.DoesNotContain("TerminalIntro", s[1]);
         Assert.Contains("[audio relay_spring playing]", s[1]);
         Assert.DoesNotContain("SpringIntro", s[2]);
+    }
+
+    [Fact]
+    public void DragTurnsAndPinchScalesTheModel()
+    {
+        using var app = ArBook.Open("Circuit");
+        string[] s = app.Steps(Model, "|", "drag 40 0", Model, "|", "pinch 100", Model);
+        Assert.Contains("Circuit(Clone) [anim", s[0]);
+        Assert.DoesNotContain("rot=", s[0].Split('\n')[1]);
+        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\] rot=\(0,[\d.]+,0\)\n", s[1]);
+        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\] rot=\(0,[\d.]+,0\) scale=\(2,2,2\)", s[2]);
+    }
+
+    [Fact]
+    public void TheMotorsPartsTurnAndItsLabelFacesTheCamera()
+    {
+        using var app = ArBook.Open("Motor");
+        string s = app.Steps(Model)[0];
+        Assert.Matches(@"\n    Rotor rot=\(0,[\d.]+,0\)", s);
+        Assert.Matches(@"\n    Fan rot=\(0,0,[\d.]+\)", s);
+        Assert.Matches(@"\n    Label rot=\(", s);
     }
 
     [Fact]

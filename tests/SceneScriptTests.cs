@@ -28,6 +28,15 @@ public class SceneScriptTests
     }
 
     [Fact]
+    public void CameraFocusAndDepthAreSetByTheirScripts()
+    {
+        using var app = Started();
+        string s = app.Steps("add CameraFocusMode", "add EnableCameraDepthInForward", "show \"Main Camera\"", "show EnableCameraDepthInForward")[0];
+        Assert.Contains("Main Camera Vuforia(off, autofocus)", s);
+        Assert.Contains("EnableCameraDepthInForward [depth Depth]", s);
+    }
+
+    [Fact]
     public void APopupRowShowsItsNumber()
     {
         using var app = Started();

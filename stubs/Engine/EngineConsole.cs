@@ -260,7 +260,8 @@ namespace UnityEngine
         static void ShowTree(GameObject g, int depth)
         {
             var parts = new List<string> { new string(' ', depth * 2) + g.name };
-            foreach (Component c in g.components.ToArray())
+            // The transform's pose goes last, after what the other components show.
+            foreach (Component c in g.components.Where(c => c != g.transform).Append(g.transform).ToArray())
             {
                 string d;
                 try

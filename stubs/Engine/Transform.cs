@@ -20,6 +20,17 @@ namespace UnityEngine
         public Vector3 localScale { get { return ls; } set { ls = value; } }
         public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
 
+        // For `show`: the local rotation and scale when they are not the default ones.
+        internal override string Describe()
+        {
+            string s = null;
+            if (Mathf.Abs(lr.w) < 0.99999f) s = "rot=" + Format(localEulerAngles);
+            if (ls != Vector3.one) s = (s == null ? "" : s + " ") + "scale=" + Format(ls);
+            return s;
+        }
+
+        static string Format(Vector3 v) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.#},{1:0.#},{2:0.#})", v.x, v.y, v.z);
+
         public Vector3 position
         {
             get { return parentTr == null ? lp : parentTr.TransformPoint(lp); }

@@ -69,6 +69,8 @@ namespace UnityEngine
             set { m_DepthTextureMode = value; }
         }
 
+        internal override string Describe() => m_DepthTextureMode == DepthTextureMode.None ? null : "[depth " + m_DepthTextureMode + "]";
+
         // The enabled camera on an active object tagged "MainCamera".
         public static Camera main => EngineLoop.ActiveObjects().Where(g => g.tag == "MainCamera")
             .SelectMany(g => g.GetComponents<Camera>()).FirstOrDefault(c => c.enabled);

@@ -14,9 +14,9 @@ namespace Vuforia
 
         internal override string Describe()
         {
-            if (!enabled) return "Vuforia(off)";
-            string s = "Vuforia(on";
+            string s = enabled ? "Vuforia(on" : "Vuforia(off";
             if (CameraDevice.Instance.torch) s += ", torch";
+            if (CameraDevice.Instance.focus == CameraDevice.FocusMode.FOCUS_MODE_CONTINUOUSAUTO) s += ", autofocus";
             if (TrackerManager.Instance.objectTracker.running) s += ", tracking";
             return s + ")";
         }
