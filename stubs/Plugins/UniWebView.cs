@@ -1,10 +1,8 @@
 // Stand-in for the UniWebView plug-in (a native web view); the page's text is shown on the console (not the real plug-in).
 using System;
-using System.IO;
+using System.Collections;
 using System.Net;
-using System.Net.Http;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using UnityEngine;
 
 public enum UniWebViewTransitionEdge
@@ -46,8 +44,6 @@ public class UniWebView : MonoBehaviour
     public string url;
     public bool toolBarShow;
 
-    static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false });
-
     UniWebViewEdgeInsets edgeInsets = new UniWebViewEdgeInsets(0, 0, 0, 0);
     bool shown;
     int generation;
@@ -60,32 +56,34 @@ public class UniWebView : MonoBehaviour
         set { edgeInsets = value; }
     }
 
-    // Loads `url` (http through the hosts setting, or a file:// URL); OnLoadComplete follows on a later frame.
+    // Loads `url` with the engine's WWW (http through the hosts setting, or a file URL); OnLoadComplete follows
+    // on a later frame.
     public void Load()
     {
-        int gen = ++generation;
-        string address = url ?? "";
-        PendingWork.Begin();
-        Task.Run(() =>
-        {
-            string html = null, error = null;
-            try
-            {
-                html = Fetch(address, out error);
-            }
-            catch (Exception e)
-            {
-                error = e.Message;
-            }
-            EngineLoop.RunOnMainThread(() => Finish(gen, html, error));
-        });
+        StartCoroutine(Loading(++generation, new WWW(url ?? "")));
+    }
+
+    IEnumerator Loading(int gen, WWW www)
+    {
+        yield return www;
+        Finish(gen, www.error == null ? www.text : null, www.error);
     }
 
     public void LoadHTMLString(string htmlString, string baseUrl)
     {
         int gen = ++generation;
         PendingWork.Begin();
-        EngineLoop.RunOnMainThread(() => Finish(gen, htmlString ?? "", null));
+        EngineLoop.RunOnMainThread(() =>
+        {
+            try
+            {
+                if (this) Finish(gen, htmlString ?? "", null);
+            }
+            finally
+            {
+                PendingWork.End();
+            }
+        });
     }
 
     public void Show(bool fade = false, UniWebViewTransitionEdge direction = UniWebViewTransitionEdge.None, float duration = 0.4f, Action finishAction = null)
@@ -100,56 +98,21 @@ public class UniWebView : MonoBehaviour
         finishAction?.Invoke();
     }
 
-    static string Fetch(string address, out string error)
-    {
-        error = null;
-        if (address.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
-        {
-            string path = Uri.UnescapeDataString(address.Substring("file://".Length));
-            if (File.Exists(path)) return WWW.DecodeText(File.ReadAllBytes(path));
-            error = "File not found: " + path;
-            return null;
-        }
-        if (address.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || address.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
-        {
-            string target = Hosts.Route(address, out error);
-            if (target == null) return null;
-            using (HttpResponseMessage response = client.GetAsync(target).GetAwaiter().GetResult())
-            {
-                byte[] body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-                if (response.IsSuccessStatusCode) return WWW.DecodeText(body);
-                error = (int)response.StatusCode + " " + response.ReasonPhrase;
-                return null;
-            }
-        }
-        error = "Unsupported URL: " + address;
-        return null;
-    }
-
     // On the main thread: keeps the page and raises OnLoadComplete (a load replaced by a newer one is dropped).
     void Finish(int gen, string html, string error)
     {
-        try
+        if (gen != generation) return;
+        if (html != null)
         {
-            if (gen != generation || destroyedView) return;
-            if (html != null)
-            {
-                page = html;
-                failure = null;
-            }
-            else
-            {
-                failure = error ?? "load failed";
-            }
-            OnLoadComplete?.Invoke(this, html != null, html != null ? null : failure);
+            page = html;
+            failure = null;
         }
-        finally
+        else
         {
-            PendingWork.End();
+            failure = error ?? "load failed";
         }
+        OnLoadComplete?.Invoke(this, html != null, html != null ? null : failure);
     }
-
-    bool destroyedView => !this;
 
     // The phone's back key while the view shows asks whether to close it.
     void Update()
