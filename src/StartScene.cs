@@ -43,6 +43,7 @@ public static class StartScene
         Node("Quad", ar.canvasNode, false).AddComponent<MeshRenderer>();
         ar.explosiveParticle = Node("ExplosiveParticle", ar.transform, false);
         ar.chapterGo = Template("Chapter", typeof(Toggle), typeof(PublisherState));
+        ar.chapterGo.GetComponent<Toggle>().isOn = true;
         ar.sectionHolder = Template("SectionHolder");
         ar.catalogueBtn = Template("CatalogueBtn", typeof(Button));
         Node("Text", ar.catalogueBtn.transform).AddComponent<Text>();
@@ -78,6 +79,7 @@ public static class StartScene
         ui.myStoreUIState = State<StoreUIState>(c);
         ui.myStoreUIState.oneBookPre = bookItem;
         ui.myStoreUIState.publisher = Template("Publisher", typeof(Toggle), typeof(PublisherState));
+        ui.myStoreUIState.publisher.GetComponent<Toggle>().isOn = true;
         ui.myStoreUIState.publisherContentHolder = Template("PublisherHolder");
         ui.mySearchUIState = State<SearchUIState>(c);
         ui.mySearchUIState.oneBookPre = bookItem;
@@ -85,10 +87,18 @@ public static class StartScene
         ui.myBookDetailUIState = State<BookDetailUIState>(c);
         ui.myBookDetailUIState.toggles = new Toggle[3];
         string[] tabs = { "Content", "Course", "Author" };
+        ToggleGroup tabGroup = ui.myBookDetailUIState.gameObject.AddComponent<ToggleGroup>();
         for (int i = 0; i < tabs.Length; i++)
         {
             ui.myBookDetailUIState.toggles[i] = Node(tabs[i], ui.myBookDetailUIState.transform).AddComponent<Toggle>();
+            ui.myBookDetailUIState.toggles[i].group = tabGroup;
         }
+        GameObject buyPanel = Node("buyPanel", ui.myBookDetailUIState.transform, false);
+        ui.myBookDetailUIState.buyPanel = buyPanel;
+        ui.myBookDetailUIState.buyBookText = Node("buyBookText", buyPanel.transform).AddComponent<Text>();
+        ui.myBookDetailUIState.totalPointText = Node("totalPointText", buyPanel.transform).AddComponent<Text>();
+        ui.myBookDetailUIState.needPointText = Node("needPointText", buyPanel.transform).AddComponent<Text>();
+        ui.myBookDetailUIState.bookImage = Node("bookImage", buyPanel.transform).AddComponent<Image>();
         ui.myDownloadHintUIState = State<DownloadHintUIState>(c);
         ui.myUserUIState = State<UserUIState>(c);
         ui.myPersonalCenterState = State<PersonalCenterState>(c);
@@ -96,11 +106,13 @@ public static class StartScene
         ui.myRechargepageState = State<RechargepageState>(c);
         ui.myRechargepageState.name = "RechargepagePanel";
         ui.myRechargepageState.toggles = new Toggle[4];
+        ToggleGroup rechargeGroup = ui.myRechargepageState.gameObject.AddComponent<ToggleGroup>();
         for (int i = 0; i < ui.myRechargepageState.toggles.Length; i++)
         {
             GameObject toggle = Node("Recharge" + (i + 1), ui.myRechargepageState.transform);
             toggle.AddComponent<PayInfo>();
             ui.myRechargepageState.toggles[i] = toggle.AddComponent<Toggle>();
+            ui.myRechargepageState.toggles[i].group = rechargeGroup;
         }
         ui.myRechargeUIState = State<MyRechargeUIState>(c);
         ui.myRechargeUIState.oneChargePre = Template("ChargePayItem", typeof(OneChargePay));
@@ -108,6 +120,8 @@ public static class StartScene
         ui.myBuyUIState.oneBuyPre = Template("ChargeBuyItem", typeof(OneChargeBuy));
         ui.myViewState = State<MyViewUIState>(c);
         ui.myViewState.oneBookPre = bookItem;
+        // 详情页的 myCollect：收藏列表所在的界面，只在它打开时激活
+        ui.myBookDetailUIState.myCollect = ui.myViewState.gameObject;
         ui.myFeedbackUISate = State<FeedbackUIState>(c);
         ui.mySchoolUIState = State<SchoolDistrictUIState>(c);
         ui.mySchoolUIState.oneBookPre = bookItem;
@@ -152,14 +166,33 @@ public static class StartScene
         {
             GameObject viewBtn = Node("ViewBtn" + (i + 1), views.transform, false);
             viewBtn.AddComponent<Button>();
-            arPage.viewButImageFrame[i] = Node("Frame", viewBtn.transform);
+            arPage.viewButImageFrame[i] = Node("Frame", viewBtn.transform, false);
         }
         Node("PlayVideoParent", arPage.transform, false).AddComponent<VCR>();
+        // 返回按钮，按 Inspector 的绑定：回到扫描页面
+        Button returnBtn = Node("returnBtn", arPage.transform).AddComponent<Button>();
+        returnBtn.onClick.AddListener(arPage.ReturnToScan);
+        returnBtn.onClick.AddListener(() => arPage.gameObject.SetActive(false));
+        returnBtn.onClick.AddListener(() => ar.scanPage.SetActive(true));
+        returnBtn.onClick.AddListener(() => ui.myScanUIState.gameObject.SetActive(true));
         ar.subPage = Node("SubPage", c).AddComponent<SubPage>().gameObject;
         Node("BackBtn", ar.subPage.transform).AddComponent<Button>();
 
         ui.myTipsPnael = Node("TipsPnael", c).AddComponent<TipsPnael>();
         ui.myTipsPnael.tipPre = Template("Tip", typeof(Tip));
+        Transform tips = ui.myTipsPnael.transform;
+        ui.myTipsPnael.downloadPanel = Node("downloadPanel", tips, false);
+        ui.myTipsPnael.downloadSlider = Node("downloadSlider", ui.myTipsPnael.downloadPanel.transform).AddComponent<Image>();
+        ui.myTipsPnael.downloadTitle = Node("downloadTitle", ui.myTipsPnael.downloadPanel.transform).AddComponent<Text>();
+        ui.myTipsPnael.downloadProcess = Node("downloadProcess", ui.myTipsPnael.downloadPanel.transform).AddComponent<Text>();
+        ui.myTipsPnael.waitforNetPanel = Node("waitforNetPanel", tips, false);
+        ui.myTipsPnael.waitNatText = Node("waitNatText", ui.myTipsPnael.waitforNetPanel.transform).AddComponent<Text>();
+        ui.myTipsPnael.errorTipsPanel = Node("errorTipsPanel", tips, false);
+        ui.myTipsPnael.errorText = Node("errorText", ui.myTipsPnael.errorTipsPanel.transform).AddComponent<Text>();
+        ui.myTipsPnael.confirmPanel = Node("confirmPanel", tips, false);
+        ui.myTipsPnael.confirmText = Node("confirmText", ui.myTipsPnael.confirmPanel.transform).AddComponent<Text>();
+        ui.myTipsPnael.confirmBtn = Node("confirmBtn", ui.myTipsPnael.confirmPanel.transform).AddComponent<Button>();
+        ui.myTipsPnael.cancelBtn = Node("cancelBtn", ui.myTipsPnael.confirmPanel.transform).AddComponent<Button>();
 
         // 按创建顺序激活，然后交给控制台
         foreach (GameObject root in roots)

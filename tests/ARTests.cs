@@ -92,9 +92,11 @@ public class ARScanTests
     public void ReturnToScanDropsTheModelAndANewTargetReconfiguresThePage()
     {
         using var app = ArBook.Open("Circuit");
-        string[] s = app.Steps("send Canvas/ARPage ReturnToScan", Model, Camera, "|", "see Motor", "wait 1", Model, Page);
+        string[] s = app.Steps("click Canvas/ARPage/returnBtn", Model, Camera, Screen, "|", "see Motor", "wait 1", Model, Page);
         Assert.DoesNotContain("Circuit(Clone)", s[0]);
         Assert.Contains("Vuforia(on, tracking)", s[0]);
+        Assert.Contains("  ScanUIState\n    ScanPage", s[0]);
+        Assert.DoesNotContain("ARPage", s[0]);
         Assert.Contains("  Motor(Clone) [anim Appear", s[1]);
         Assert.Contains("backgroundBtn [button] sprite=openBackgroundImage", s[1]);
         Assert.DoesNotContain("infoBtn", s[1]);
@@ -116,15 +118,21 @@ public class ARScanTests
                 },
             };
         }
-        string[] s = app.Steps("click Canvas/ScanUIState/SelectBtn", "show Canvas/SelectImageUIState", "|",
-            "click \"Canvas/SelectImageUIState/Content/SectionHolder(Clone)/CatalogueBtn(Clone)[2]\"", "wait 1", Model, Screen);
+        string[] s = app.Steps("click Canvas/ScanUIState/SelectBtn", "wait 0.2", "show Canvas/SelectImageUIState", "|",
+            "click \"Canvas/SelectImageUIState/Content/Chapter(Clone)\"", "show Canvas/SelectImageUIState", "|",
+            "click \"Canvas/SelectImageUIState/Content/SectionHolder(Clone)/CatalogueBtn(Clone)[2]\"", "wait 1", Model, Screen, "|",
+            "click Canvas/ARPage/returnBtn", Screen);
         Assert.Contains("Chapter(Clone) [off]\n      pubText \"第九章 测试\"", s[0]);
-        Assert.Contains("Text \"9.1 电动机\"", s[0]);
-        Assert.Contains("Text \"9.2 继电器\"", s[0]);
-        Assert.Contains("  Relay(Clone) [anim Appear", s[1]);
-        Assert.Contains("openBtn [button]", s[1]);
-        Assert.DoesNotContain("SelectImageUIState", s[1]);
-        Assert.DoesNotContain("ScanUIState", s[1]);
+        Assert.DoesNotContain("Text \"9.1 电动机\"", s[0]);
+        Assert.Contains("Chapter(Clone) [on]\n      pubText \"第九章 测试\"", s[1]);
+        Assert.Contains("Text \"9.1 电动机\"", s[1]);
+        Assert.Contains("Text \"9.2 继电器\"", s[1]);
+        Assert.Contains("  Relay(Clone) [anim Appear", s[2]);
+        Assert.Contains("openBtn [button]", s[2]);
+        Assert.DoesNotContain("SelectImageUIState", s[2]);
+        Assert.DoesNotContain("ScanUIState", s[2]);
+        Assert.Contains("  ScanUIState\n    ScanPage", s[3]);
+        Assert.DoesNotContain("ARPage", s[3]);
     }
 
     [Fact]
@@ -256,7 +264,8 @@ public class ARPageFeatureTests
         Assert.Contains("functionNameDefinitionText \"任意剖面展示\"", s[0]);
         Assert.Contains("[audio transformer_cutting playing]", s[0]);
         Assert.Contains("ViewButtons [anim isOffset]", s[1]);
-        Assert.Contains("ViewBtn6 [button]\n      Frame", s[1]);
+        Assert.Contains("ViewBtn6 [button]", s[1]);
+        Assert.DoesNotContain("Frame", s[1]);
         Assert.Contains("RotateX [slider 0.9]\n    Background\n    Fill Area", s[2]);
         Assert.DoesNotContain("Frame", s[2]);
         Assert.Contains("RotateX [slider 0.5]", s[3]);

@@ -65,9 +65,10 @@ public class LoginTests
         app.Start();
         AccountSteps.SmsLogin(app, "13912345678", rightCode: false);
         string screen = app.Do("show Canvas");
-        Assert.Contains("errorText \"手机号或验证码错误\"", screen);
+        Assert.Contains("errorTipsPanel\n      errorText \"手机号或验证码错误\"", screen);
         Assert.Contains("  LoginUIState", screen);
         Assert.Null(AccountSteps.Server(app, s => s.AccountByCell("13912345678")));
+        Assert.DoesNotContain("errorText", app.Do("send Canvas/TipsPnael HideErrorTips", "show Canvas"));
     }
 
     [Fact]
@@ -273,21 +274,22 @@ public class TipsPanelTests
         app.Settings["UNITY_INTERNET_REACHABILITY"] = "ReachableViaCarrierDataNetwork";
         OnDetailOfABoughtBook(app);
         string asked = app.Do("send Canvas/BookDetailUIState Onclick_ConfirmBtn", "show Canvas/TipsPnael");
-        Assert.Contains("confirmText \"当前网络为移动网络，是否继续下载？\"", asked);
+        Assert.Contains("confirmPanel\n    confirmText \"当前网络为移动网络，是否继续下载？\"\n    confirmBtn [button]\n    cancelBtn [button]", asked);
         Assert.False(File.Exists(Path.Combine(app.Persistent, "10001.u3d")));
-        Assert.DoesNotContain("confirmPanel", app.Do("click Canvas/TipsPnael/confirmBtn", "show Canvas/TipsPnael"));
+        Assert.DoesNotContain("confirm", app.Do("click Canvas/TipsPnael/confirmPanel/confirmBtn", "show Canvas/TipsPnael"));
         Assert.True(File.Exists(Path.Combine(app.Persistent, "10001.u3d")));
+        Assert.DoesNotContain("下载地址", app.Do("click Canvas/TipsPnael/confirmPanel/confirmBtn"));
     }
 
     [Fact]
-    public void DownloadPanelShowsProgressThenCloses()
+    public void DownloadPanelClosesWithItsTextsWhenTheDownloadEnds()
     {
         using var app = new AppSession();
         OnDetailOfABoughtBook(app);
         string panel = app.Do("send Canvas/BookDetailUIState Onclick_ConfirmBtn", "show Canvas/TipsPnael");
-        Assert.Matches("downloadSlider fill=[0-9.]+\\s+downloadTitle \"保存资源到本地\"\\s+downloadProcess \"\\d+%\"", panel);
         Assert.Contains("infoText \"书籍资源下载成功\"", panel);
         Assert.DoesNotContain("downloadPanel", panel);
+        Assert.DoesNotContain("downloadTitle", panel);
     }
 
     [Fact]
@@ -297,8 +299,8 @@ public class TipsPanelTests
         app.Start();
         app.Login();
         string panel = app.Do("show Canvas/TipsPnael");
-        Assert.Contains("waitNatText \"正在登陆\"", panel);
         Assert.DoesNotContain("waitforNetPanel", panel);
+        Assert.DoesNotContain("waitNatText", panel);
     }
 
     [Fact]

@@ -16,7 +16,9 @@ public class SceneScriptTests
         using var app = Started();
         string[] s = app.Steps("add TopSceneManager", "wait 1.3", "show TopSceneManager", "|", "wait 10.5", "show TopSceneManager");
         Assert.Contains("countDownText \"Show web view in 9s\"", s[0]);
+        Assert.DoesNotContain("webview", s[0]);
         Assert.Contains("countDownText \"Show web view in 0s\"", s[1]);
+        Assert.Contains("  webview", s[1]);
     }
 
     [Fact]

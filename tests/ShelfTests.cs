@@ -20,6 +20,9 @@ public class BookshelfTests
         Assert.Equal((false, false), Marks("作者：王建华"));
         Assert.Equal((false, true), Marks("作者：李敏"));
         Assert.Equal((true, false), Marks("作者：陈晓东"));
+        Assert.Contains("EmptyBookItem(Clone) [button]", screen);
+        Assert.DoesNotContain("duihao", screen);
+        Assert.DoesNotContain("activeGo", screen);
     }
 
     [Fact]
@@ -34,15 +37,17 @@ public class BookshelfTests
         {
             if (line.Contains("/fyapp/addBookShelf.do"))
             {
-                HoldServer(app, 17);
+                // The console waits up to 15 s for a command's requests: the hold outlasts the two before the cancel.
+                HoldServer(app, 33);
             }
         };
-        string started = app.Do("send " + StoreSteps.Detail + " Onclick_ConfirmBtn", "send Canvas/TipsPnael DownloadCancel");
+        string started = app.Do("send " + StoreSteps.Detail + " Onclick_ConfirmBtn", "show Canvas/TipsPnael", "send Canvas/TipsPnael DownloadCancel");
         string screen = app.End("wait 0.5", "show Canvas/TipsPnael");
         Assert.Contains("下载地址：" + app.Book1().downloadUrl, started);
+        Assert.Matches("downloadPanel\\s+downloadSlider fill=0\\s+downloadTitle \"下载资源\"\\s+downloadProcess \"0%\"", started);
         Assert.Contains("取消下载啦", started);
-        Assert.Contains("downloadTitle \"下载资源\"\n  downloadProcess \"0%\"", screen);
         Assert.DoesNotContain("downloadPanel", screen);
+        Assert.DoesNotContain("downloadTitle", screen);
         Assert.False(File.Exists(Path.Combine(app.Persistent, "10001.u3d")));
     }
 

@@ -11,6 +11,10 @@ public class StartupTests
         string screen = app.Do("show Canvas");
         Assert.Contains("  LoginUIState", screen);
         Assert.DoesNotContain("CheckUpdateUIState", screen);
+        foreach (string hidden in new[] { "downloadPanel", "waitforNetPanel", "waitNatText", "errorTipsPanel", "confirmPanel", "confirmBtn" })
+        {
+            Assert.DoesNotContain(hidden, screen);
+        }
     }
 
     [Fact]

@@ -122,16 +122,19 @@ public class HomeAndStoreTests
         using var app = new AppSession();
         app.LogIn();
         string root = "Canvas/StoreUIState/bookPublisherRoot";
-        string screen = app.End("click Canvas/HomePageState/storeBtn", "send Canvas/StoreUIState PulisherBookClick", "wait 0.2",
-            "click \"" + root + "/Publisher(Clone)\"", "click \"" + root + "/Publisher(Clone)\"", "show " + root);
-        string[] groups = screen.Substring(screen.LastIndexOf("bookPublisherRoot")).Split("Publisher(Clone) [off]").Skip(1).ToArray();
-        string[] publishers = groups.Select(g => Regex.Match(g, "pubText \"(.+)\"").Groups[1].Value).ToArray();
+        string Click(int i) => "click \"" + root + "/Publisher(Clone)[" + i + "]\"";
+        string[] s = app.Steps("click Canvas/HomePageState/storeBtn", "send Canvas/StoreUIState PulisherBookClick", "wait 0.2", "show " + root, "|",
+            Click(2), "show " + root, "|", Click(2), Click(1), Click(3), "show " + root);
+        string[][] steps = s.Select(step => step.Substring(step.LastIndexOf("bookPublisherRoot")).Split("Publisher(Clone) [").Skip(1).ToArray()).ToArray();
+        string[] publishers = steps[2].Select(g => Regex.Match(g, "pubText \"(.+)\"").Groups[1].Value).ToArray();
+        string[] Books(int i) => app.Server.Books.Where(b => b.bookPublish == publishers[i]).Select(b => b.bookName).ToArray();
         Assert.Equal(app.Server.Books.Select(b => b.bookPublish).Distinct().OrderBy(p => p), publishers.OrderBy(p => p));
-        Assert.Empty(StoreSteps.Names(groups[0]));
-        for (int i = 1; i < groups.Length; i++)
-        {
-            Assert.Equal(app.Server.Books.Where(b => b.bookPublish == publishers[i]).Select(b => b.bookName), StoreSteps.Names(groups[i]));
-        }
+        Assert.All(steps[0], g => Assert.StartsWith("off]", g));
+        Assert.Empty(StoreSteps.Names(s[0].Substring(s[0].LastIndexOf("bookPublisherRoot"))));
+        Assert.Equal(Books(1), StoreSteps.Names(s[1].Substring(s[1].LastIndexOf("bookPublisherRoot"))));
+        Assert.Empty(StoreSteps.Names(steps[2][1]));
+        Assert.Equal(Books(0), StoreSteps.Names(steps[2][0]));
+        Assert.Equal(Books(2), StoreSteps.Names(steps[2][2]));
     }
 
     [Fact]
@@ -152,8 +155,9 @@ public class HomeAndStoreTests
     {
         using var app = new AppSession();
         app.LogIn();
-        string screen = app.End("click Canvas/HomePageState/storeBtn", "send Canvas/StoreUIState Change_Search",
-            "type Canvas/SearchUIState/SearchInput 量子力学", "send Canvas/SearchUIState Onclick_SearchBook", "show Canvas/SearchUIState");
+        string before = app.Do("click Canvas/HomePageState/storeBtn", "send Canvas/StoreUIState Change_Search", "show Canvas/SearchUIState");
+        string screen = app.End("type Canvas/SearchUIState/SearchInput 量子力学", "send Canvas/SearchUIState Onclick_SearchBook", "show Canvas/SearchUIState");
+        Assert.DoesNotContain("resultImg", before);
         Assert.Contains("  resultImg", screen);
         Assert.DoesNotContain("BookItem", screen);
     }
@@ -168,14 +172,21 @@ public class BookDetailTests
         using var app = new AppSession();
         app.LogIn();
         app.OpenDetail();
-        string[] views = app.End("show WebView", "click " + StoreSteps.Detail + "/Course", "show WebView", "click " + StoreSteps.Detail + "/Author",
-            "show WebView", "send " + StoreSteps.Detail + " Onclick_CancelBtn", "show WebView")
-            .Split('\n').Where(l => l.StartsWith("WebView")).ToArray();
-        Assert.Equal(4, views.Length);
+        var asked = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        app.Server.Log = asked.Enqueue;
+        string screen = app.End("show WebView", "click " + StoreSteps.Detail + "/Course", "show WebView", "click " + StoreSteps.Detail + "/Author",
+            "show WebView", "click " + StoreSteps.Detail + "/Content", "show WebView", "click " + StoreSteps.Detail + "/Content", "show " + StoreSteps.Detail,
+            "send " + StoreSteps.Detail + " Onclick_CancelBtn", "show WebView");
+        string[] views = screen.Split('\n').Where(l => l.StartsWith("WebView")).ToArray();
+        Assert.Equal(5, views.Length);
         Assert.Matches("^WebView WebView\\(\"内容简介[^\"]*\"\\)$", views[0]);
         Assert.Matches("^WebView WebView\\(\"课程大纲[^\"]*\"\\)$", views[1]);
         Assert.Matches("^WebView WebView\\(\"作者简介[^\"]*\"\\)$", views[2]);
-        Assert.DoesNotContain("WebView(", views[3].Substring(7));
+        Assert.Matches("^WebView WebView\\(\"内容简介[^\"]*\"\\)$", views[3]);
+        Assert.Contains("Content [on]\n  Course [off]\n  Author [off]", screen);
+        Assert.DoesNotContain("WebView(", views[4].Substring(7));
+        Assert.DoesNotContain("ERROR", screen);
+        Assert.DoesNotContain(asked, l => l.Contains("queryBookCollect"));
     }
 
     [Fact]
@@ -202,10 +213,13 @@ public class BookDetailTests
         using var app = new AppSession();
         app.LogIn();
         app.OpenDetail();
-        string screen = app.End("send " + StoreSteps.Detail + " OnBuyButtonClick", "show " + StoreSteps.Detail + "/totalPointText",
+        string[] s = app.Steps("show " + StoreSteps.Detail, "|", "send " + StoreSteps.Detail + " OnBuyButtonClick", "show " + StoreSteps.Detail + "/buyPanel", "|",
             "send " + StoreSteps.Detail + " Onclick_BookBuyBtn", "show " + StoreSteps.Detail);
-        Assert.Contains("totalPointText \"500积分\"", screen);
-        Assert.Contains("downBook [button]", screen);
+        Assert.DoesNotContain("buyPanel", s[0]);
+        Assert.Contains("buyPanel\n  buyBookText \"您确定要购买《初中物理·电与磁AR实验》吗？\"\n  totalPointText \"500积分\"\n  needPointText \"价格：30积分\"", s[1]);
+        Assert.DoesNotContain("buyPanel", s[2]);
+        Assert.DoesNotContain("totalPointText", s[2]);
+        Assert.Contains("downBook [button]", s[2]);
         Assert.Equal(470, app.Points());
         lock (app.Server.Sync)
         {
@@ -308,11 +322,14 @@ public class PointsTests
     public void RechargeSendsTheChosenOrderAndLeavesPointsUnchanged()
     {
         using var app = new AppSession();
-        Centre(app, "rechargeButton", "click Canvas/RechargepagePanel/Recharge3", "click Canvas/RechargepagePanel/reChargeBtn");
+        string screen = Centre(app, "rechargeButton", "click Canvas/RechargepagePanel/Recharge3", "click Canvas/RechargepagePanel/Recharge1",
+            "show Canvas/RechargepagePanel", "click Canvas/RechargepagePanel/reChargeBtn");
+        Assert.Matches("Recharge1 \\[on\\][^\\[]+Recharge2 \\[off\\][^\\[]+Recharge3 \\[off\\]", screen);
+        Assert.Contains(", fee 100, ", screen);
         lock (app.Server.Sync)
         {
             Order order = app.Server.Orders.Single();
-            Assert.Equal(("20001", "161820190522000003", 300), (order.UserId, order.PointId, order.Point));
+            Assert.Equal(("20001", "161820190522000001", 10), (order.UserId, order.PointId, order.Point));
         }
         Assert.Equal(500, app.Points());
     }
@@ -355,10 +372,13 @@ public class PointsTests
             app.Server.RecentReading["20001"] = new() { "10002", "10003" };
             app.Server.Favourites["20001"] = new() { "10004" };
         }
-        string screen = Centre(app, "myViewBtn", "send Canvas/MyViewUIState CollectButtonClick", "show Canvas/MyViewUIState");
+        string screen = Centre(app, "myViewBtn", "send Canvas/MyViewUIState CollectButtonClick", "show Canvas/MyViewUIState",
+            "send \"Canvas/MyViewUIState/bookCollectRoot/BookItem(Clone)\" OnClickOneBook", "click " + StoreSteps.Detail + "/collectToggle",
+            "send " + StoreSteps.Detail + " OnCollectToggleClick", "send " + StoreSteps.Detail + " Onclick_CancelBtn", "show Canvas/MyViewUIState/bookCollectRoot");
         string[] lists = screen.Substring(screen.LastIndexOf("bookRecommendedRoot")).Split("bookCollectRoot");
         Assert.Equal(app.Titles("10002", "10003"), StoreSteps.Names(lists[0]));
         Assert.Equal(app.Titles("10004"), StoreSteps.Names(lists[1]));
+        Assert.Empty(StoreSteps.Names(lists[2]));
     }
 
     [Fact]

@@ -202,7 +202,10 @@ namespace UnityEngine
                 {
                     var child = new GameObject(f.Name);
                     child.transform.SetParent(owner.transform, false);
-                    return t == typeof(GameObject) ? (object)child : child.AddComponent(t);
+                    if (t != typeof(GameObject)) return child.AddComponent(t);
+                    // A GameObject field names a panel or mark the scripts show with SetActive(true): it starts hidden.
+                    child.SetActive(false);
+                    return child;
                 }
                 finally
                 {

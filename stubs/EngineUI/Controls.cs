@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine's UI Button, Toggle, InputField, Slider and Dropdown (not the real engine):
+// Stand-in for the Unity engine's UI Button, Toggle, ToggleGroup, InputField, Slider and Dropdown (not the real engine):
 // their events run as on the phone; the console clicks, types and sets them.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine.Events;
 
@@ -37,10 +38,12 @@ namespace UnityEngine.UI
     public class Toggle : Behaviour
     {
         [SerializeField] bool m_IsOn;
+        [SerializeField, HideInInspector] ToggleGroup m_Group;
 
         public UnityEvent<bool> onValueChanged { get; set; } = new UnityEvent<bool>();
 
-        // Raises onValueChanged only when the value changes.
+        // Raises onValueChanged only when the value changes. In a group, turning one on turns the
+        // others off, and turning off the one that is on leaves it on (the event still says on).
         public bool isOn
         {
             get { return m_IsOn; }
@@ -48,7 +51,25 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                onValueChanged.Invoke(value);
+                if (m_Group != null && (m_IsOn || !m_Group.AnyTogglesOn()))
+                {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this);
+                }
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
+
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set
+            {
+                if (m_Group != null) m_Group.toggles.Remove(this);
+                m_Group = value;
+                if (m_Group == null) return;
+                m_Group.toggles.Add(this);
+                if (m_IsOn) m_Group.NotifyToggleOn(this);
             }
         }
 
@@ -71,6 +92,22 @@ namespace UnityEngine.UI
         }
 
         internal override string Describe() => m_IsOn ? "[on]" : "[off]";
+    }
+
+    // Keeps one of its toggles on at a time.
+    public class ToggleGroup : Behaviour
+    {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
+
+        internal bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
+
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle t in toggles)
+            {
+                if (t != toggle) t.isOn = false;
+            }
+        }
     }
 
     public class InputField : Behaviour
