@@ -119,7 +119,6 @@ public class ARManager : UnitySingleton<ARManager>
             yield return new WaitForSeconds(0.4f);
             Debug.Log("包里有这个预制体");
             UnitySingleton<MainManager>.Instance.myTarget = Instantiate((curBookAB.LoadAsset(objectName) as GameObject), canvasNode) as GameObject;
-            UnitySingleton<RotateControl>.Instance.RegisterTarget(UnitySingleton<MainManager>.Instance.myTarget);
             // The bundle prefab must contain a ObbetiaARTarget in its children, or tat is null
             // and ConfigTargetUI throws.
             ObbetiaARTarget tat = UnitySingleton<MainManager>.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>();

@@ -67,6 +67,7 @@ public class AmperemeterButton : MonoBehaviour
         UnitySingleton<ScaleAndRotate>.Instance.ModelReset();
         GetComponent<Animator>().Play("Appear");
         UnitySingleton<ARPage>.Instance.playBtn.image.sprite = UnitySingleton<ARPage>.Instance.playImage;
+        UnitySingleton<MainManager>.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().isPlay = true;
         // Stops the random readout first, then shows the fixed text, so the display stays at the
         // reset value.
         DisplayDigitsNumberEvent("0.00");

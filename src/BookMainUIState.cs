@@ -568,6 +568,7 @@ public class BookMainUIState : UGUIStateBehavier
                 tempInfo.downloadUrl = (string)_data.obj["downloadUrl"];
                 tempInfo.alreadyBuy = (bool)_data.obj["buy"];
                 tempInfo.collect = (bool)_data.obj["collect"];
+                UnitySingleton<MainManager>.Instance.CheckSetBookState(tempInfo);
                 UnitySingleton<MainManager>.Instance.curBookInfo = new BookInfo(tempInfo);
                 for (var i = 0; i < UnitySingleton<MainManager>.Instance.recentBookList.Count; i++)
                 {

@@ -479,6 +479,7 @@ public class LoginUIState : UGUIStateBehavier {
                     UnitySingleton<MainManager>.Instance.myUser.userId = tt.obj["usrId"].ToString();
                     UnitySingleton<MainManager>.Instance.myUser.userName = tt.obj["userName"].ToString();
                     UnitySingleton<MainManager>.Instance.myUser.headUrl = tt.obj["headUrl"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.cell = tt.obj["cell"].ToString();
                     UIFSM.Trigger("LoginSuccess");
 
                     Debug.Log("33");

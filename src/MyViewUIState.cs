@@ -249,6 +249,9 @@ public class MyViewUIState : UGUIStateBehavier
                     newBookInfo.bookDes = (string)_data.obj["bookDes"];
                     newBookInfo.heatCount = (string)_data.obj["heat"];
                     newBookInfo.pricePoint = (string)_data.obj["price"];
+                    newBookInfo.contentIntro = (string)_data.obj["contentIntro"];
+                    newBookInfo.authorIntro = (string)_data.obj["authorIntro"];
+                    newBookInfo.courseOutline = (string)_data.obj["courseOutline"];
                     newBookInfo.downloadUrl = (string)_data.obj["downloadUrl"];
                     newBookInfo.alreadyBuy = (bool)_data.obj["buy"];
                     newBookInfo.collect = (bool)_data.obj["collect"];

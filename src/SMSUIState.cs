@@ -139,6 +139,10 @@ public class SMSUIState : UGUIStateBehavier  {
         // Clears the callback so a late verification result cannot trigger state changes after
         // leaving.
         SMSManager.Instance.SMScallback = null;                 //避免死循环
+        sendBtn.interactable = true;
+        UnitySingleton<MainManager>.Instance.CountDownStop();
+        UnitySingleton<MainManager>.Instance.OneSecDelegate -= CountTime;
+        countDownText.text = "获取验证码";
     }
 
 
@@ -160,8 +164,8 @@ public class SMSUIState : UGUIStateBehavier  {
     private void Onclick_GetSMSS()
     {
         SMSManager.Instance.SendingSMS(phoneNumInput.text);
-        // The countdown handler is added on every send and removed only when the count reaches 0,
-        // while the send button is disabled between those points.
+        // The countdown handler is added on every send and removed when the count reaches 0 or the
+        // screen is left, while the send button is disabled between those points.
         UnitySingleton<MainManager>.Instance.OneSecDelegate += CountTime;
         sendBtn.interactable = false;
         UnitySingleton<MainManager>.Instance.CountDownStart(60);

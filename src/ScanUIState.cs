@@ -89,7 +89,7 @@ public class ScanUIState : UGUIStateBehavier {
         }
 
         //数据统计埋点
-        if (isOn)
+        if (isOn && UnitySingleton<MainManager>.Instance.myTarget != null)
             DataStatisticsManager.Instance.UploadmodelUse(UnitySingleton<MainManager>.Instance.curBookId + UnitySingleton<MainManager>.Instance.myTarget.name, "0");
     }
 }

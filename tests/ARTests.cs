@@ -63,11 +63,16 @@ public class ARScanTests
     {
         using var app = ArBook.Open();
         string[] s = app.Steps("click Canvas/ScanUIState/flashBtn", Camera, "show Canvas/ScanUIState", "|",
-            "click Canvas/ScanUIState/flashBtn", Camera, "show Canvas/ScanUIState");
+            "click Canvas/ScanUIState/flashBtn", Camera, "show Canvas/ScanUIState", "|", "see Motor", "wait 1", "click Canvas/ScanUIState/flashBtn");
         Assert.Contains("Vuforia(on, torch, tracking)", s[0]);
         Assert.Contains("torchImage sprite=TurnOffImage", s[0]);
+        Assert.DoesNotContain("EXCEPTION", s[0]);
         Assert.Contains("Vuforia(on, tracking)", s[1]);
         Assert.Contains("torchImage sprite=TurnOnImage", s[1]);
+        lock (app.Server.Sync)
+        {
+            Assert.Equal(new[] { "10001Motor(Clone)" }, app.Server.Statistics.Where(r => r.Endpoint == "modelUse").Select(r => r.Fields["modelId"]));
+        }
     }
 
     [Fact]
@@ -334,8 +339,8 @@ public class ARPageFeatureTests
     public void AnAmmeterRangeMeasuresOnTheSubPageAndBackResetsTheDisplay()
     {
         using var app = ArBook.Open("Ammeter");
-        string[] s = app.Steps("click \"ARManager/ModelRoot/Ammeter(Clone)/Canvas/Range06\"", Model, Screen, Voice, "|", "wait 3", Model, "|",
-            "click Canvas/SubPage/BackBtn", "send Canvas/SubPage BackToTarget", Model, Page);
+        string[] s = app.Steps("click Canvas/ARPage/playBtn", "click \"ARManager/ModelRoot/Ammeter(Clone)/Canvas/Range06\"", Model, Screen, Voice, "|", "wait 3", Model, "|",
+            "click Canvas/SubPage/BackBtn", "send Canvas/SubPage BackToTarget", Model, Page, "|", "click Canvas/ARPage/playBtn", "wait 0.5", Model, Page);
         Assert.Contains("Ammeter(Clone) [anim Range06", s[0]);
         Assert.Contains("  SubPage\n", s[0]);
         Assert.DoesNotContain("ARPage", s[0]);
@@ -345,6 +350,8 @@ public class ARPageFeatureTests
         Assert.Contains("Text \"0.00\"", s[2]);
         Assert.Contains("Ammeter(Clone) [anim Appear", s[2]);
         Assert.Contains("playBtn [button] sprite=playImage", s[2]);
+        Assert.Matches(@"Ammeter\(Clone\) \[anim play [\d.]+s\]", s[3]);
+        Assert.Contains("playBtn [button] sprite=pauseImage", s[3]);
     }
 
     [Fact]
@@ -352,8 +359,10 @@ public class ARPageFeatureTests
     {
         using var app = ArBook.Open("Rheostat");
         string s = app.Steps("set \"ARManager/ModelRoot/Rheostat(Clone)/TempSlider\" 2",
-            "send \"ARManager/ModelRoot/Rheostat(Clone)/TempSlider\" ValueChangeOperation", Model, Voice)[0];
+            "send \"ARManager/ModelRoot/Rheostat(Clone)/TempSlider\" ValueChangeOperation", Model, Voice,
+            "send \"ARManager/ModelRoot/Rheostat(Clone)/TempSlider\" OnPointDownAction", "drag 40 0", "pinch 100", Model)[0];
         Assert.Contains("TempSlider [slider 2]", s);
+        Assert.DoesNotMatch(@"Rheostat\(Clone\) [^\n]*(rot|scale)=", s);
         Assert.Contains("Rheostat(Clone) [anim play2", s);
         Assert.Contains("[audio rheostat_high playing]", s);
     }
@@ -392,11 +401,15 @@ public class ARModelScriptTests
     public void DragTurnsAndPinchScalesTheModel()
     {
         using var app = ArBook.Open("Circuit");
-        string[] s = app.Steps(Model, "|", "drag 40 0", Model, "|", "pinch 100", Model);
+        string[] s = app.Steps(Model, "|", "drag 40 0", Model, "|", "pinch 100", Model, "|", "pinch 300", Model, "|",
+            "pinch -150", Model, "|", "click Canvas/ARPage/playBtn", Model);
         Assert.Contains("Circuit(Clone) [anim", s[0]);
         Assert.DoesNotContain("rot=", s[0].Split('\n')[1]);
-        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\] rot=\(0,[\d.]+,0\)\n", s[1]);
-        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\] rot=\(0,[\d.]+,0\) scale=\(2,2,2\)", s[2]);
+        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\] rot=\(0,340,0\)\n", s[1]);
+        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\] rot=\(0,340,0\) scale=\(1.5,1.5,1.5\)", s[2]);
+        Assert.Contains("scale=(2,2,2)", s[3]);
+        Assert.Contains("scale=(0.5,0.5,0.5)", s[4]);
+        Assert.Matches(@"Circuit\(Clone\) \[anim [^\]]*\]\n", s[5]);
     }
 
     [Fact]

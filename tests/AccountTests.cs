@@ -85,7 +85,10 @@ public class LoginTests
     {
         using var app = new AppSession();
         app.Start();
-        app.Do("send Canvas/LoginUIState OnClick_WeChatLogin", "click Canvas/HomePageState/perCenterBtn");
+        app.Login();
+        string centre = app.Do("click Canvas/HomePageState/perCenterBtn", "click Canvas/PersonalCenterState/quitLoginBtn",
+            "send Canvas/LoginUIState OnClick_WeChatLogin", "click Canvas/HomePageState/perCenterBtn", "show Canvas/PersonalCenterState");
+        Assert.Contains("bindingText \"绑定手机\"", centre);
         Assert.Contains("bindingBtn [button disabled]", app.Do("send Canvas/PersonalCenterState Onclick_BindingBtn", "show Canvas/LoginUIState"));
         AccountSteps.Sms(app, "LoginUIState", "13912345678", "send Canvas/LoginUIState Onclick_GetSMSS", "send Canvas/LoginUIState Onclick_bindingBtn");
         Assert.Contains("infoText \"手机号绑定成功\"", app.Do("show Canvas/TipsPnael"));
@@ -149,6 +152,9 @@ public class SmsAccountTests
         Assert.Contains("  BookMainUIState", screen);
         Account account = AccountSteps.Server(app, s => s.AccountByCell("13912345678"));
         Assert.Equal(("newreader1", "secret123"), (account?.userName, account?.psw));
+        string sms = app.Do("click Canvas/BookMainUIState/userBtn", "send Canvas/UserUIState Onclick_ReviseBtn", "show Canvas/SMSUIState");
+        Assert.Contains("sendBtn [button]", sms);
+        Assert.Contains("countDownText \"获取验证码\"", sms);
     }
 
     [Theory]

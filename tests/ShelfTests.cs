@@ -12,10 +12,12 @@ public class BookshelfTests
     public void ShelfShowsEachBookWithItsDownloadState()
     {
         using var app = new AppSession();
+        app.Post("buyBook.do", "userId=20001&bookId=10002");
         app.Shelf("10001", "10002", "10003");
         app.Cache(("10001", app.Book1().bundle, app.Book1().bundleMd5), ("10002", app.Book1().bundle, app.Book1().bundleMd5));
         app.LogIn();
-        string screen = app.End("click Canvas/HomePageState/bookTrackBt", "show Canvas/BookMainUIState/bookrackRoot");
+        string screen = app.Do("click Canvas/HomePageState/bookTrackBt", "show Canvas/BookMainUIState/bookrackRoot");
+        Assert.Contains("\n  updateBook [button]", app.End("send \"" + Rack + "[2]\" OnClickOneBook", "show Canvas/BookDetailUIState"));
         (bool, bool) Marks(string author) => (StoreSteps.Item(screen, author).Contains("downloadImage"), StoreSteps.Item(screen, author).Contains("updateImage"));
         Assert.Equal((false, false), Marks("作者：王建华"));
         Assert.Equal((false, true), Marks("作者：李敏"));

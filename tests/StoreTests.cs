@@ -355,10 +355,12 @@ public class PointsTests
             app.Server.RecentReading["20001"] = new() { "10002", "10003" };
             app.Server.Favourites["20001"] = new() { "10004" };
         }
-        string screen = Centre(app, "myViewBtn", "send Canvas/MyViewUIState CollectButtonClick", "show Canvas/MyViewUIState");
+        string screen = Centre(app, "myViewBtn", "send Canvas/MyViewUIState CollectButtonClick", "show Canvas/MyViewUIState",
+            "send \"Canvas/MyViewUIState/bookCollectRoot/BookItem(Clone)\" OnClickOneBook", "show WebView");
         string[] lists = screen.Substring(screen.LastIndexOf("bookRecommendedRoot")).Split("bookCollectRoot");
         Assert.Equal(app.Titles("10002", "10003"), StoreSteps.Names(lists[0]));
-        Assert.Equal(app.Titles("10004"), StoreSteps.Names(lists[1]));
+        Assert.Equal(app.Titles("10004"), StoreSteps.Names(lists[1].Split("\nWebView")[0]));
+        Assert.Matches("\nWebView WebView\\(\"内容简介[^\"]+\"\\)\n", screen);
     }
 
     [Fact]
