@@ -94,18 +94,10 @@ public class LocalBookTests
     const string Panel = "Canvas/BookMainUIState/LocalBookPanel";
     const string Item = Panel + "/bookMyBookRoot/BookItem(Clone)";
 
-    /// <summary>Opens the local book panel over the shelf of the account (or of a guest).</summary>
-    static void OpenPanel(AppSession app, bool guest = false)
+    /// <summary>Opens the local book panel over the shelf of the account.</summary>
+    static void OpenPanel(AppSession app)
     {
-        if (guest)
-        {
-            app.Start();
-            app.Do("send Canvas/LoginUIState OnClick_Back");
-        }
-        else
-        {
-            app.LogIn();
-        }
+        app.LogIn();
         app.Do("click Canvas/HomePageState/bookTrackBt", "click Canvas/BookMainUIState/deleteBtn");
     }
 
@@ -137,13 +129,18 @@ public class LocalBookTests
     }
 
     [Fact]
-    public void GuestDeleteRemovesADownloadedDefaultBook()
+    public void GuestDownloadsAndOpensADefaultBookThenDeletesIt()
     {
         using var app = new AppSession();
-        app.Cache(("10001", app.Book1().bundle, app.Book1().bundleMd5));
-        OpenPanel(app, true);
-        string panel = app.Do("show " + Panel + "/bookMyBookRoot");
+        app.Start();
+        string detail = app.Do("send Canvas/LoginUIState OnClick_Back", "click Canvas/HomePageState/bookTrackBt",
+            "send \"Canvas/BookMainUIState/bookrackRoot/BookItem(Clone)\" OnClickOneBook", "show " + StoreSteps.Detail);
+        string scan = app.Do("send " + StoreSteps.Detail + " Onclick_ConfirmBtn", "send " + StoreSteps.Detail + " Onclick_EnterBtn", "show Canvas");
+        string panel = app.Do("send Canvas/ScanUIState Onclick_BackBtn", "click Canvas/BookMainUIState/deleteBtn", "show " + Panel + "/bookMyBookRoot");
         string screen = app.End("send \"" + Item + "\" OnClickOneBook", "send " + Panel + " BtnDelete", "show Canvas/BookMainUIState/bookrackRoot");
+        Assert.Contains("bookTitle \"" + app.Book1().bookName + "\"", detail);
+        Assert.Contains("  downBook [button]", detail);
+        Assert.Contains("  ScanUIState", scan);
         Assert.Equal(2, panel.Split("BookItem(Clone)").Length);
         Assert.Contains("downloadImage", StoreSteps.Item(screen, "作者：王建华"));
         Assert.False(File.Exists(Path.Combine(app.Persistent, "10001.u3d")));

@@ -280,7 +280,7 @@ namespace Backend
             }
             string userId = Field(f, "userId");
             Dictionary<string, object> obj = BookJson(b);
-            obj["buy"] = Owns(userId, b.bookId);
+            obj["buy"] = Owns(userId, b.bookId) || (userId == "" && b.visitor);
             obj["collect"] = Favourites.ContainsKey(userId) && Favourites[userId].Contains(b.bookId);
             if (AccountById(userId) != null)
             {

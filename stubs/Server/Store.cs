@@ -24,6 +24,8 @@ namespace Backend
         public string contentIntro;
         public string authorIntro;
         public string courseOutline;
+        /// <summary>Given to visitors (the app's default books): bookInfo.do answers buy:true to an empty userId.</summary>
+        public bool visitor;
         [JsonIgnore] public string downloadUrl;
         [JsonIgnore] public string bundleMd5;
         [JsonIgnore] public byte[] bundle;
