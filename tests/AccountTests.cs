@@ -180,7 +180,8 @@ public class ScanLoginTests
         using var app = new AppSession();
         string sid = "sid-" + Guid.NewGuid().ToString("N");
         string png = Path.Combine(app.Dir, "qr.png");
-        File.WriteAllBytes(png, QrPng(sid));
+        File.WriteAllBytes(png, QrPng(sid, 360));
+        File.WriteAllBytes(png + "-small.png", QrPng(sid, 200));
         app.Start();
         app.Login();
         AccountSteps.Run(app, AccountSteps.ToUserScreen);
@@ -189,14 +190,17 @@ public class ScanLoginTests
         Assert.Contains("  confirmLogin", scan);
         Assert.Contains("infoText \"扫码登录成功\"", app.Do("send Canvas/ScanLoginUIState Onclick_ConfirmLogin", "show Canvas/TipsPnael"));
         Assert.Equal("10000000001", AccountSteps.Server(app, s => s.ScanLoginSids.GetValueOrDefault(sid)));
-        Assert.Contains("infoText \"扫码登录失败\"", app.Do("send Canvas/UserUIState Onclick_ScanBtn", "wait 2",
-            "send Canvas/ScanLoginUIState Onclick_ConfirmLogin", "show Canvas/TipsPnael"));
+        // A smaller picture of the same code is filmed in the camera's frame and decoded; the used sid is refused.
+        string again = app.Do("camera " + png + "-small.png", "send Canvas/UserUIState Onclick_ScanBtn", "wait 2",
+            "send Canvas/ScanLoginUIState Onclick_ConfirmLogin", "show Canvas/TipsPnael");
+        Assert.Contains("二维码扫描成功：" + sid, again);
+        Assert.Contains("infoText \"扫码登录失败\"", again);
     }
 
-    /// <summary>The QR code of the text as an 8-bit RGBA PNG (ZXing's black and white pixels, stored unfiltered).</summary>
-    static byte[] QrPng(string text)
+    /// <summary>The QR code of the text as an 8-bit RGBA PNG of that size (ZXing's black and white pixels, stored unfiltered).</summary>
+    static byte[] QrPng(string text, int size)
     {
-        var writer = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 360, Height = 360, Margin = 12 } };
+        var writer = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = size, Height = size, Margin = 12 } };
         var qr = writer.Write(text);
         var raw = new MemoryStream();
         using (var zlib = new ZLibStream(raw, CompressionLevel.Fastest, true))

@@ -6,7 +6,8 @@ using UnityEngine;
 
 public class DeviceCameraController : MonoBehaviour
 {
-    // The phone's camera: one picture in front of it at a time (RGBA, rows from the top).
+    // The phone's camera: one picture in front of it at a time (RGBA, rows from the top), in a frame
+    // the size of the first picture, as a real camera's frame size never changes.
     static byte[] picture;
     static int pictureW, pictureH;
     static string pictureName;
@@ -79,6 +80,21 @@ public class DeviceCameraController : MonoBehaviour
         }
     }
 
+    // The picture centred in the frame: cut where it is larger, on white where it is smaller.
+    static byte[] Place(ImageResult image)
+    {
+        if (image.Width == pictureW && image.Height == pictureH) return image.Data;
+        var frame = new byte[pictureW * pictureH * 4];
+        Array.Fill(frame, (byte)255);
+        int dx = (pictureW - image.Width) / 2, dy = (pictureH - image.Height) / 2;
+        int x0 = Math.Max(0, dx), x1 = Math.Min(pictureW, dx + image.Width);
+        for (int y = Math.Max(0, dy); y < Math.Min(pictureH, dy + image.Height); y++)
+        {
+            Array.Copy(image.Data, ((y - dy) * image.Width + x0 - dx) * 4, frame, (y * pictureW + x0) * 4, (x1 - x0) * 4);
+        }
+        return frame;
+    }
+
     // camera <png file>: the camera films this picture from now on.
     [ConsoleCommand("camera")]
     static string Film(string[] args)
@@ -94,9 +110,12 @@ public class DeviceCameraController : MonoBehaviour
         {
             return "camera: cannot read " + file + ": " + e.Message;
         }
-        picture = image.Data;
-        pictureW = image.Width;
-        pictureH = image.Height;
+        if (picture == null)
+        {
+            pictureW = image.Width;
+            pictureH = image.Height;
+        }
+        picture = Place(image);
         pictureName = Path.GetFileName(file);
         bool anyRunning = false;
         foreach (DeviceCameraController c in FindObjectsOfType<DeviceCameraController>()) anyRunning |= c.isPlaying;
