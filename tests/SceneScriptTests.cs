@@ -1,6 +1,7 @@
+using System.IO;
 using Xunit;
 
-/// <summary>Job 12: the scene scripts not on the app's screens, each dragged into the scene with `add`.</summary>
+/// <summary>Job 12: the scene scripts not on the app's screens, dragged into the scene with `add` or onto an object with `put`.</summary>
 public class SceneScriptTests
 {
     static AppSession Started()
@@ -20,11 +21,18 @@ public class SceneScriptTests
     }
 
     [Fact]
-    public void TheLocalHtmlPageLoadsItsTextIntoAShownWebView()
+    public void TheLocalHtmlPageShowsItsTextAndItsFile()
     {
-        using var app = Started();
-        string s = app.Steps("add LocalHTMLSceneManager", "send LocalHTMLSceneManager LoadFromText", "show WebView")[0];
-        Assert.Contains("WebView WebView(\"\")", s);
+        using var app = new AppSession();
+        string assets = Directory.CreateDirectory(Path.Combine(app.Dir, "assets")).FullName;
+        File.WriteAllText(Path.Combine(assets, "page.html"), "<h1>From the file</h1>");
+        app.Settings["UNITY_STREAMING_ASSETS_PATH"] = assets;
+        app.Start();
+        string[] s = app.Steps("add LocalHTMLSceneManager", "field LocalHTMLSceneManager htmlText <p>Hello, reader</p>",
+            "send LocalHTMLSceneManager LoadFromText", "show WebView", "|",
+            "field LocalHTMLSceneManager fileName page.html", "send LocalHTMLSceneManager LoadFromFile", "show WebView");
+        Assert.Contains("WebView WebView(\"Hello, reader\")", s[0]);
+        Assert.Contains("WebView(\"From the file\")", s[1]);
     }
 
     [Fact]
@@ -37,10 +45,17 @@ public class SceneScriptTests
     }
 
     [Fact]
-    public void APopupRowShowsItsNumber()
+    public void PopupRowsAndTheCarouselShowWhatTheyAreGiven()
     {
         using var app = Started();
-        Assert.Contains("txt \"7\"", app.Steps("add Item", "send Item Init 7", "show Item")[0]);
+        const string Books = "[{\"bookName\":\"A\",\"bookImg\":\"http://203.0.113.15:8080/img/10001.png\"},{\"bookName\":\"B\",\"bookImg\":\"http://203.0.113.15:8080/img/10002.png\"}]";
+        string s = app.Steps("add Item", "send Item Init 7", "show Item", "add PageItem", "send PageItem Init [3,5,8]", "show PageItem",
+            "add AutoScrollButton", "put Image AutoScrollButton/bttonPrefab", "send AutoScrollButton SpawnItems " + Books, "show AutoScrollButton",
+            "add AutoScrollButton", "put Image AutoScrollButton[2]/bttonPrefab", "send AutoScrollButton[2] SpawnItems {\"bookList\":[]}", "show AutoScrollButton[2]")[0];
+        Assert.Contains("txt \"7\"", s);
+        Assert.Contains("  prefabItem(Clone)\n    txt \"3\"\n  prefabItem(Clone)\n    txt \"5\"\n  prefabItem(Clone)\n    txt \"8\"\n--", s);
+        Assert.Contains("AutoScrollButton Carousel(3 items, centre: A)\n  bttonPrefab\n  AddBtn sprite=addImage scale=(0.8,0.8,1)\n  A sprite=10001.png\n  B sprite=10002.png", s);
+        Assert.Contains("AutoScrollButton Carousel(1 items, centre: AddBtn)\n  bttonPrefab\n  AddBtn sprite=addImage\n--", s);
     }
 
     [Fact]
@@ -59,8 +74,12 @@ public class SceneScriptTests
     public void TheLightSwitchTurnsTheTorchOnAndOff()
     {
         using var app = ArBook.Open();
-        string[] s = app.Steps("add SwitchLight", "send SwitchLight SelectBtn", ArBook.Camera, "|", "send SwitchLight SelectBtn", ArBook.Camera);
+        string[] s = app.Steps("add Image", "put SwitchLight Image", "show Image", "send Image SelectBtn", "show Image", ArBook.Camera, "|",
+            "send Image SelectBtn", "show Image", ArBook.Camera);
+        Assert.Contains("Image sprite=TurnOnImage\n--\nImage sprite=TurnOffImage", s[0]);
         Assert.Contains("Vuforia(on, torch, tracking)", s[0]);
+        Assert.Contains("Image sprite=TurnOnImage", s[1]);
         Assert.Contains("Vuforia(on, tracking)", s[1]);
+        Assert.DoesNotContain("Exception", string.Join("", s));
     }
 }

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -115,6 +116,15 @@ namespace UnityEngine
                     case "add":
                         Add(w.Need("script"), w.Next());
                         break;
+                    case "put":
+                    {
+                        Type type = Script(w.Need("script"));
+                        At(w.Need("path")).AddComponent(type);
+                        break;
+                    }
+                    case "field":
+                        Field(w.Need("path"), w.Need("field"), w.Rest() ?? "");
+                        break;
                     case "wait":
                         EngineLoop.Wait(Number(w.Need("seconds")));
                         break;
@@ -185,7 +195,8 @@ namespace UnityEngine
             throw new CommandError("cannot " + verb + " " + path);
         }
 
-        // Calls the method on the object's scripts as an event bound in the Inspector would.
+        // Calls the method on the object's scripts as an event bound in the Inspector would; with an
+        // argument, the first overload it converts to.
         static void Send(string path, string method, string arg)
         {
             GameObject g = At(path);
@@ -194,33 +205,62 @@ namespace UnityEngine
             {
                 var ms = LifeCycle.Methods(mb.GetType(), method).Where(m => m.GetParameters().Length <= 1).ToList();
                 if (ms.Count == 0) continue;
-                MethodInfo pick = ms.FirstOrDefault(m => m.GetParameters().Length == (arg != null ? 1 : 0)) ?? ms[0];
-                ParameterInfo[] ps = pick.GetParameters();
-                LifeCycle.Call(mb, pick, ps.Length == 0 ? null : new[] { Convert(arg, ps[0].ParameterType) });
+                object value = null;
+                MethodInfo pick = arg == null ? null : ms.FirstOrDefault(m => m.GetParameters().Length == 1 && Convert(arg, m.GetParameters()[0].ParameterType, out value));
+                pick ??= ms.FirstOrDefault(m => m.GetParameters().Length == (arg != null ? 1 : 0)) ?? ms[0];
+                LifeCycle.Call(mb, pick, pick.GetParameters().Length == 0 ? null : new[] { value });
                 called++;
             }
             if (called == 0) throw new CommandError("no method " + method + " on " + path);
         }
 
-        static object Convert(string arg, Type type)
+        // The argument as that type: a string as it is, an enum or number from its text, another type
+        // read from JSON; false (and null) when it does not fit.
+        static bool Convert(string arg, Type type, out object value)
         {
-            if (type == typeof(string) || arg == null) return arg;
+            value = arg;
+            if (type == typeof(string) || arg == null) return true;
             try
             {
-                if (type.IsEnum) return Enum.Parse(type, arg, true);
-                if (type.IsPrimitive) return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+                if (type.IsEnum) value = Enum.Parse(type, arg, true);
+                else if (type.IsPrimitive) value = System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+                else value = JsonConvert.DeserializeObject(arg, type);
+                return true;
             }
             catch (Exception)
             {
+                value = null;
+                return false;
             }
-            return null;
+        }
+
+        // Sets a serialized field of the object's scripts as the Inspector does.
+        static void Field(string path, string name, string text)
+        {
+            GameObject g = At(path);
+            int set = 0;
+            foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToArray())
+            {
+                FieldInfo f = Serialized.Fields(mb.GetType()).FirstOrDefault(x => x.Name == name);
+                if (f == null) continue;
+                if (!Convert(text, f.FieldType, out object value)) throw new CommandError("not a " + f.FieldType.Name + ": " + text);
+                f.SetValue(mb, value);
+                set++;
+            }
+            if (set == 0) throw new CommandError("no field " + name + " on " + path);
+        }
+
+        // The script or component type of that name (add, put).
+        static Type Script(string script)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+                .FirstOrDefault(t => (t.Name == script || t.FullName == script) && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+                ?? throw new CommandError("no script " + script);
         }
 
         static void Add(string script, string parentPath)
         {
-            Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
-                .FirstOrDefault(t => (t.Name == script || t.FullName == script) && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
-            if (type == null) throw new CommandError("no script " + script);
+            Type type = Script(script);
             GameObject parent = parentPath == null ? null : At(parentPath);
             var g = new GameObject(script);
             if (parent != null) g.transform.SetParent(parent.transform, false);
