@@ -52,12 +52,14 @@ public class SceneScriptTests
         using var app = Started();
         const string Books = "[{\"bookName\":\"A\",\"bookImg\":\"http://203.0.113.15:8080/img/10001.png\"},{\"bookName\":\"B\",\"bookImg\":\"http://203.0.113.15:8080/img/10002.png\"}]";
         string s = app.Steps("add Item", "send Item Init 7", "show Item", "add PageItem", "send PageItem Init [3,5,8]", "show PageItem",
-            "add AutoScrollButton", "put Image AutoScrollButton/bttonPrefab", "send AutoScrollButton SpawnItems " + Books, "show AutoScrollButton",
-            "add AutoScrollButton", "put Image AutoScrollButton[2]/bttonPrefab", "send AutoScrollButton[2] SpawnItems {\"bookList\":[]}", "show AutoScrollButton[2]")[0];
+            "add AutoScrollButton", "add Image AutoScrollButton", "field AutoScrollButton bttonPrefab AutoScrollButton/Image",
+            "send AutoScrollButton SpawnItems " + Books, "show AutoScrollButton",
+            "add AutoScrollButton", "add Image AutoScrollButton[2]", "field AutoScrollButton[2] bttonPrefab AutoScrollButton[2]/Image",
+            "send AutoScrollButton[2] SpawnItems {\"bookList\":[]}", "show AutoScrollButton[2]")[0];
         Assert.Contains("txt \"7\"", s);
         Assert.Contains("  prefabItem(Clone)\n    txt \"3\"\n  prefabItem(Clone)\n    txt \"5\"\n  prefabItem(Clone)\n    txt \"8\"\n--", s);
-        Assert.Contains("AutoScrollButton Carousel(3 items, centre: A)\n  bttonPrefab\n  AddBtn sprite=addImage scale=(0.8,0.8,1)\n  A sprite=10001.png\n  B sprite=10002.png", s);
-        Assert.Contains("AutoScrollButton Carousel(1 items, centre: AddBtn)\n  bttonPrefab\n  AddBtn sprite=addImage\n--", s);
+        Assert.Contains("AutoScrollButton Carousel(3 items, centre: A)\n  Image\n  AddBtn sprite=addImage scale=(0.8,0.8,1)\n  A sprite=10001.png\n  B sprite=10002.png", s);
+        Assert.Contains("AutoScrollButton Carousel(1 items, centre: AddBtn)\n  Image\n  AddBtn sprite=addImage\n--", s);
     }
 
     [Fact]

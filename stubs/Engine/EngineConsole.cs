@@ -234,7 +234,8 @@ namespace UnityEngine
             }
         }
 
-        // Sets a serialized field of the object's scripts as the Inspector does.
+        // Sets a serialized field of the object's scripts as the Inspector does; a GameObject field takes
+        // the object at the path given, as dragged onto the field.
         static void Field(string path, string name, string text)
         {
             GameObject g = At(path);
@@ -243,7 +244,8 @@ namespace UnityEngine
             {
                 FieldInfo f = Serialized.Fields(mb.GetType()).FirstOrDefault(x => x.Name == name);
                 if (f == null) continue;
-                if (!Convert(text, f.FieldType, out object value)) throw new CommandError("not a " + f.FieldType.Name + ": " + text);
+                object value = f.FieldType == typeof(GameObject) ? At(text) : null;
+                if (value == null && !Convert(text, f.FieldType, out value)) throw new CommandError("not a " + f.FieldType.Name + ": " + text);
                 f.SetValue(mb, value);
                 set++;
             }
