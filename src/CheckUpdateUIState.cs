@@ -76,10 +76,15 @@ public class CheckUpdateUIState : UGUIStateBehavier
         {
             Debug.Log("failed to requet" + www.error);
             // At startup a failed request goes on to login, so an offline start still reaches the
-            // app.
+            // app; a manual check shows the error and its buttons.
             if (startCheck)
             {
                 UIFSM.Trigger("Login");
+            }
+            else
+            {
+                btnPanel.SetActive(true);
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("请求失败：" + www.error);
             }
         }
         else if (www.isDone)
@@ -142,12 +147,13 @@ public class CheckUpdateUIState : UGUIStateBehavier
     }
     private void Onclick_BackBtn()
     {
-        // At startup there is no screen below to return to, so back quits the app.
+        // At startup there is no screen below to return to, so back quits the app; a forced update
+        // hides back, and the back key does not leave it either.
         if (startCheck)
         {
             Application.Quit();
         }
-        else
+        else if (backBtn.gameObject.activeSelf)
         {
             UIFSM.Trigger("BackToMain");
         }

@@ -85,11 +85,11 @@ public class FeedbackUIState : UGUIStateBehavier {
     IEnumerator StartFeedback(WWW www)
     {
         yield return www;
-        // Network failures and server errors are only logged. The user sees no tip and the inputs
-        // keep their text.
+        // On a network failure or server error the inputs keep their text.
         if (www.error != null)
         {
             Debug.Log("failed to requet" + www.error);
+            UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("请求失败：" + www.error);
         }
         else if (www.isDone)
         {
@@ -97,6 +97,7 @@ public class FeedbackUIState : UGUIStateBehavier {
             if (!myData.bizSucc)
             {
                 Debug.Log("服务器请求报错："+myData.errMsg);
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + myData.errMsg);
             }
             else
             {

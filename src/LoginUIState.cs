@@ -247,7 +247,8 @@ public class LoginUIState : UGUIStateBehavier {
     /// </summary>
     public void Onclick_GetSMSS()
     {
-        Singleton<SMSManager>.Instance.SendingSMS(phoneNumInput.text);
+        if (!Singleton<SMSManager>.Instance.SendingSMS(phoneNumInput.text))
+            return;
 
         UnitySingleton<MainManager>.Instance.OneSecDelegate += CountTime;
         sendBtn.interactable = false;

@@ -123,7 +123,7 @@ public class ModifyPassUIState : UGUIStateBehavier {
             Debug.Log("两次输入结果不一致");
             UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("两次输入结果不一致");
         }
-        else
+        else if (CheckPsw1() && CheckPsw2())
         {
 
             form = new WWWForm();

@@ -77,6 +77,7 @@ public class OrangeIntroUIState : UGUIStateBehavier {
     public override void OnExit(string nextState)
     {
         this.gameObject.SetActive(false);
+        UnitySingleton<UIManager>.Instance.myTipsPnael.HideWaitNatText();
     }
 
 

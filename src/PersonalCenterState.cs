@@ -163,5 +163,6 @@ public class PersonalCenterState : UGUIStateBehavier {
                 sumPoint.text = "积分：" + returnData.obj["sumPoint"].ToString();
             }
         }
+        www.Dispose();
     }
 }

@@ -153,7 +153,7 @@ public class RegisterUIState : UGUIStateBehavier {
             Debug.Log("两次输入结果不一致");
             UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("两次输入结果不一致");
         }
-        else
+        else if (CheckAccount() && CheckPsw1() && CheckPsw2())
         {
 
             form = new WWWForm();

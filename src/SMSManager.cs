@@ -30,7 +30,8 @@ public class SMSManager : Singleton<SMSManager>, SMSSDKHandler
     /// 发送验证码
     /// </summary>
     /// <param name="phoneNum"></param>
-    public void SendingSMS(string phoneNum)
+    /// <returns>验证码是否已发送</returns>
+    public bool SendingSMS(string phoneNum)
     {
         if (CheckPhoneNumType(phoneNum))
             smssdk.getCode(CodeType.Register_Verification_CodeType, phoneNum, "86", null);
@@ -39,15 +40,16 @@ public class SMSManager : Singleton<SMSManager>, SMSSDKHandler
             Debug.Log("请输入正确格式的手机号码");
             UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("请输入正确格式的手机号码");
         }
+        return CheckPhoneNumType(phoneNum);
     }
     /// <summary>
     /// 检测手机格式是否正确
     /// </summary>
     static bool CheckPhoneNumType(string phoneNum)
     {
-        // Only the start is anchored, so longer strings still pass; the comma inside the class is
-        // matched as a literal character. Example: "13912345678" passes, "12912345678" fails.
-        return Regex.IsMatch(phoneNum, @"^[1]+[3,4,5,6,7,8,9]+\d{9}");
+        // The comma inside the class is matched as a literal character. Example: "13912345678"
+        // passes, "12912345678" and "139123456789" fail.
+        return Regex.IsMatch(phoneNum, @"^[1]+[3,4,5,6,7,8,9]+\d{9}$");
     }
     /// <summary>
     /// 验证验证码输入是否正确
@@ -73,9 +75,10 @@ public class SMSManager : Singleton<SMSManager>, SMSSDKHandler
     void SMSSDKHandler.onComplete(int action, object resp)
     {
         string textString = resp.ToString();
-        // SMScallback must be assigned before any reply arrives; a null delegate throws here. The
-        // flag tells the listener success (true) or failure (false).
-        SMScallback(textString, true);
+        // Only a commitCode answer is a verification result; a getCode answer only says the code
+        // was sent. The flag tells the listener success (true) or failure (false).
+        if (SMScallback != null && (ActionType)action == ActionType.CommitCode)
+            SMScallback(textString, true);
     }
     /// <summary>
     /// 请求失败时
@@ -85,7 +88,8 @@ public class SMSManager : Singleton<SMSManager>, SMSSDKHandler
     void SMSSDKHandler.onError(int action, object resp)
     {
         string textString = resp.ToString();
-        SMScallback(textString, false);
+        if (SMScallback != null)
+            SMScallback(textString, false);
     }
     #endregion
 }

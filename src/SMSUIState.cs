@@ -163,8 +163,9 @@ public class SMSUIState : UGUIStateBehavier  {
     //重发短信
     private void Onclick_GetSMSS()
     {
-        SMSManager.Instance.SendingSMS(phoneNumInput.text);
-        // The countdown handler is added on every send and removed when the count reaches 0 or the
+        if (!SMSManager.Instance.SendingSMS(phoneNumInput.text))
+            return;
+        // The countdown handler is added on every sent code and removed when the count reaches 0 or the
         // screen is left, while the send button is disabled between those points.
         UnitySingleton<MainManager>.Instance.OneSecDelegate += CountTime;
         sendBtn.interactable = false;

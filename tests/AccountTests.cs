@@ -131,6 +131,10 @@ public class SmsAccountTests
         AccountSteps.SmsLogin(app, "13912345678");
         AccountSteps.Run(app, AccountSteps.ToUserScreen + ";send Canvas/UserUIState Onclick_ReviseBtn");
         AccountSteps.Sms(app, SmsScreen, "13912345678", GetCode, Next);
+        string shortPass = app.Do("type Canvas/ModifyPassUIState/passwordInput short12", "type Canvas/ModifyPassUIState/confirmInput short12",
+            "click Canvas/ModifyPassUIState/confirmBtn", "show Canvas/ModifyPassUIState");
+        Assert.Contains("psw1Check \"请输入8-16位字符\"", shortPass);
+        Assert.Null(AccountSteps.Server(app, s => s.AccountByCell("13912345678").psw));
         app.Do("type Canvas/ModifyPassUIState/passwordInput newpass123", "type Canvas/ModifyPassUIState/confirmInput newpass123",
             "click Canvas/ModifyPassUIState/confirmBtn");
         Assert.Contains("infoText \"密码修改成功\"", app.Do("show Canvas/TipsPnael"));
@@ -138,6 +142,22 @@ public class SmsAccountTests
         Assert.Contains("\n  UserUIState", screen);
         Assert.DoesNotContain("ModifyPassUIState", screen);
         Assert.Equal("newpass123", AccountSteps.Server(app, s => s.AccountByCell("13912345678").psw));
+    }
+
+    [Fact]
+    public void SmsScreenGoesOnOnlyForAVerifiedCode()
+    {
+        using var app = new AppSession();
+        app.Start();
+        app.Login();
+        AccountSteps.Run(app, AccountSteps.ToUserScreen + ";send Canvas/UserUIState Onclick_ReviseBtn");
+        string wrong = AccountSteps.Sms(app, SmsScreen, "13912345678", GetCode, Next, rightCode: false);
+        Assert.Contains("errorText \"手机号或验证码错误\"", wrong + app.Do("show Canvas/TipsPnael"));
+        // A new code may be asked for once the countdown ends; its answer is no verification.
+        string again = app.Do("send Canvas/TipsPnael HideErrorTips", "wait 61", GetCode, "show Canvas");
+        Assert.Contains("  SMSUIState", again);
+        Assert.DoesNotContain("ModifyPassUIState", again);
+        Assert.DoesNotContain("EXCEPTION", wrong + again);
     }
 
     [Fact]
@@ -311,6 +331,21 @@ public class TipsPanelTests
         string panel = app.Do("show Canvas/TipsPnael");
         Assert.DoesNotContain("waitforNetPanel", panel);
         Assert.DoesNotContain("waitNatText", panel);
+    }
+
+    [Fact]
+    public void WaitPanelIsHiddenWhenAboutIsLeftBeforeTheReply()
+    {
+        using var app = new AppSession();
+        app.Start();
+        app.Login();
+        lock (app.Server.Sync)
+        {
+            app.Do("click Canvas/HomePageState/perCenterBtn", "click Canvas/PersonalCenterState/aboutBtn", "key Escape");
+        }
+        string screen = app.Do("wait 0.5", "show Canvas");
+        Assert.DoesNotContain("OrangeIntroUIState", screen);
+        Assert.DoesNotContain("waitNatText", screen);
     }
 
     [Fact]

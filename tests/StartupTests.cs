@@ -29,4 +29,19 @@ public class StartupTests
         Assert.DoesNotContain("backBtn", screen);
         Assert.DoesNotContain("LoginUIState", app.Do("show Canvas"));
     }
+
+    [Fact]
+    public void AFailedManualCheckShowsTheErrorAndBack()
+    {
+        using var app = new AppSession();
+        app.Start();
+        app.Login();
+        app.Do("click Canvas/HomePageState/perCenterBtn", "click Canvas/PersonalCenterState/AppSettingBtn");
+        app.Server.Stop();
+        string screen = app.Do("send Canvas/APPSettingUIState Onclick_UpdateBtn", "show Canvas");
+        Assert.Contains("errorText \"请求失败：", screen);
+        Assert.Contains("  CheckUpdateUIState\n    backBtn [button]", screen);
+        Assert.Contains("    btnPanel", screen);
+        Assert.DoesNotContain("waitNatText", screen);
+    }
 }

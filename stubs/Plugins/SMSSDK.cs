@@ -9,6 +9,13 @@ namespace cn.SMSSDK.Unity
         Register_Verification_CodeType = 0
     }
 
+    // Which call an answer is for.
+    public enum ActionType
+    {
+        GetCode = 1,
+        CommitCode = 2
+    }
+
     // The receiver of the SDK's answers.
     public interface SMSSDKHandler
     {
@@ -23,8 +30,6 @@ namespace cn.SMSSDK.Unity
 
     public class SMSSDK : MonoBehaviour
     {
-        const int CommitCodeAction = 2;
-
         public string appKey;
         public string appSerect;
 
@@ -43,12 +48,13 @@ namespace cn.SMSSDK.Unity
             handler = h;
         }
 
-        // Sends a new random 4-digit code to the phone (printed as the SMS it receives).
+        // Sends a new random 4-digit code to the phone (printed as the SMS it receives); answers on a later frame.
         public void getCode(CodeType type, string phoneNumber, string zone, string tempCode)
         {
             string code = random.Next(1000, 10000).ToString();
             lock (lastCodes) lastCodes[Key(zone, phoneNumber)] = code;
             Debug.Log("SMS to " + phoneNumber + ": your code is " + code);
+            Answer(ActionType.GetCode, true, "{}");
         }
 
         // Checks the code against the last one sent to the phone; answers on a later frame.
@@ -56,13 +62,13 @@ namespace cn.SMSSDK.Unity
         {
             string last;
             lock (lastCodes) lastCodes.TryGetValue(Key(zone, phoneNumber), out last);
-            if (last != null && last == code) Answer(CommitCodeAction, true, "{\"phone\":\"" + phoneNumber + "\",\"zone\":\"" + zone + "\"}");
-            else Answer(CommitCodeAction, false, "{\"error\":\"wrong verification code\"}");
+            if (last != null && last == code) Answer(ActionType.CommitCode, true, "{\"phone\":\"" + phoneNumber + "\",\"zone\":\"" + zone + "\"}");
+            else Answer(ActionType.CommitCode, false, "{\"error\":\"wrong verification code\"}");
         }
 
         static string Key(string zone, string phone) => (zone ?? "") + " " + (phone ?? "");
 
-        void Answer(int action, bool ok, string resp)
+        void Answer(ActionType action, bool ok, string resp)
         {
             SMSSDKHandler h = handler;
             PendingWork.Begin();
@@ -71,8 +77,8 @@ namespace cn.SMSSDK.Unity
                 try
                 {
                     if (h == null) return;
-                    if (ok) h.onComplete(action, resp);
-                    else h.onError(action, resp);
+                    if (ok) h.onComplete((int)action, resp);
+                    else h.onError((int)action, resp);
                 }
                 finally
                 {
