@@ -455,8 +455,8 @@ public class ARPage : UnitySingleton<ARPage>
     /// <summary>
     /// Switches off every feature other than the clicked one by calling that feature's click
     /// handler when its target flag is false. Those handlers run ButtonReset themselves, so the
-    /// calls nest. It always ends by resetting the model's scale and rotation. An unknown name
-    /// skips the switch but still resets the model.
+    /// calls nest. It always ends by restoring the animation speed and resetting the model's scale
+    /// and rotation. An unknown name skips the switch but still resets the model.
     /// </summary>
     public void ButtonReset(string ButtonName)
     {
@@ -509,9 +509,12 @@ public class ARPage : UnitySingleton<ARPage>
                     {
                         Onclick_Play();
                     }
-                    // Restores normal animation speed in case play had paused it. Unlike the info
-                    // case, this path assumes an Animator exists under the target.
-                    MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
+                    // Restores normal animation speed in case play had paused it, if an Animator
+                    // exists under the target.
+                    if ((bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+                    {
+                        MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
+                    }
                 }
                 if (AssembleEvent != null)
                 {
@@ -578,8 +581,6 @@ public class ARPage : UnitySingleton<ARPage>
                     if (!MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().isPlay)
                     {
                         Onclick_Play();
-                        // Here the speed is reset only when play was toggled back, not on every
-                        // assemble click.
                         MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
                     }
                 }
@@ -697,6 +698,11 @@ public class ARPage : UnitySingleton<ARPage>
                     }
                 }
                 break;
+        }
+        // A speed of 0 left by pausing the principle animation would freeze the next feature's animation.
+        if (PlayEvent != null && (bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+        {
+            MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
         }
         UnitySingleton<ScaleAndRotate>.Instance.ModelReset();
     }

@@ -33,7 +33,7 @@ public class ObbetiaARSubPart : MonoBehaviour
                 item.hotpoint.onClick.AddListener(delegate { SelectHotPoint(item.hotpoint); });
                 if (isDefaultOn)
                     item.isOn = true;
-                item.intro.SetActive(false);
+                item.intro.SetActive(item.isOn);
             }
     }
     public void HideShowHotpoint()

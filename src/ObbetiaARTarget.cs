@@ -344,10 +344,10 @@ public class ObbetiaARTarget : MonoBehaviour
         else if (subpart[num].subObj != null)
         {
             // Only one detail stays open: the others are closed first, then the clicked one
-            // toggles. Every subObj here must be non-null or activeSelf throws.
+            // toggles. Hotpoints without a detail object are skipped.
             for (int i = 0; i < subpart.Length; i++)
             {
-                if (subpart[i].subObj.activeSelf && i != num)
+                if (subpart[i].subObj != null && subpart[i].subObj.activeSelf && i != num)
                 {
                     subpart[i].subObj.SetActive(false);
                     subpart[i].hotpoint.GetComponent<Image>().sprite = UnitySingleton<ARPage>.Instance.closeHotPointImage;
@@ -384,7 +384,8 @@ public class ObbetiaARTarget : MonoBehaviour
                 subpart[num].hotpoint.GetComponent<Image>().sprite = UnitySingleton<ARPage>.Instance.openHotPointImage;
             }
             // Hotpoints without a detail object play an Animator state named after the hotpoint's
-            // GameObject.
+            // GameObject, at normal speed even if the principle animation was paused.
+            myAnimator.speed = 1f;
             myAnimator.Play(subpart[num].hotpoint.gameObject.name);
             UnitySingleton<VoiceManager>.Instance.PauseStopVoice();
             if (subpart[num].voice != null)

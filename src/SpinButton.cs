@@ -11,6 +11,7 @@ public class SpinButton : MonoBehaviour
     public Animator ani;
     public AudioClip[] audClip;
     float sum;//时间计时
+    string posName;//射线所在的档位
 
     bool isPlay = true;//以保证声音只播放一次
 
@@ -25,6 +26,12 @@ public class SpinButton : MonoBehaviour
         // Runs each frame, so Timer accumulates time only while the ray stays on a position name.
         if (Physics.Raycast(transform.position, transform.forward, out hit, 10f))
         {
+            //换了档位就重新计时
+            if (hit.transform.name != posName)
+            {
+                sum = 0;
+                posName = hit.transform.name;
+            }
             switch (hit.transform.name)
             {
                 case "off":
@@ -49,6 +56,10 @@ public class SpinButton : MonoBehaviour
 
             }
         }
+        else
+        {
+            posName = null;
+        }
     }
 
     /// <summary>
@@ -57,8 +68,8 @@ public class SpinButton : MonoBehaviour
     /// <param name="num"></param>
     public void Timer(int num)
     {
-        // sum is never reset when the ray moves to another position, so time built up on one can
-        // complete the next. At 60 fps about 120 frames reach 2 seconds.
+        // sum starts again from 0 whenever the ray moves to another position or away, so each
+        // position needs 2 seconds of its own.
         sum += Time.deltaTime;
         if (sum >= 2)
         {

@@ -5,10 +5,9 @@ public class VoiceManager : UnitySingleton<VoiceManager>
     [HideInInspector]
     public AudioSource audioSource;    //组件
     // Use this for initialization
-    void Start()
+    void Awake()
     {
-        // The AudioSource exists only after Start, so playback calls before then find audioSource
-        // null.
+        // Made in Awake, so calls from other scripts' Awake or Start already find the AudioSource.
         audioSource = this.gameObject.AddComponent<AudioSource>();
     }
 

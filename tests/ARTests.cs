@@ -364,6 +364,26 @@ public class ARPageFeatureTests
     }
 
     [Fact]
+    public void AfterPlayIsPausedARangeStillPlaysItsAnimation()
+    {
+        using var app = ArBook.Open("Ammeter");
+        string s = app.Steps("click Canvas/ARPage/playBtn", "click Canvas/ARPage/playBtn",
+            "click \"ARManager/ModelRoot/Ammeter(Clone)/Canvas/Range06\"", "wait 0.5", Model)[0];
+        Assert.Matches(@"Ammeter\(Clone\) \[anim Range06 [\d.]+s\]", s);
+    }
+
+    [Fact]
+    public void TheKnobTimesEachPositionAfresh()
+    {
+        using var app = ArBook.Open("Multimeter");
+        string[] s = app.Steps("click Canvas/ARPage/openBtn", "click \"ARManager/ModelRoot/Multimeter(Clone)/Canvas/KnobHot\"", "wait 0.2",
+            "drag 60 0", "wait 1.5", "drag 60 0", "wait 0.8", Model, "|", "wait 1.6", Model);
+        Assert.Contains("Knob Knob(120°)", s[0]);
+        Assert.Contains("KnobDetail(Clone) [anim Appear", s[0]);
+        Assert.Contains("KnobDetail(Clone) [anim Take 001", s[1]);
+    }
+
+    [Fact]
     public void TheSliderPlaysTheAnimationAndSoundOfItsValue()
     {
         using var app = ArBook.Open("Rheostat");
@@ -404,6 +424,18 @@ public class ARModelScriptTests
         Assert.DoesNotContain("TerminalIntro", s[1]);
         Assert.Contains("[audio relay_spring playing]", s[1]);
         Assert.DoesNotContain("SpringIntro", s[2]);
+    }
+
+    [Fact]
+    public void NotesSetToShowAtFirstShowTheirIntroductionsUntilClicked()
+    {
+        using var app = ArBook.Open("Relay");
+        const string note = "click \"ARManager/ModelRoot/Relay(Clone)/Notes/Canvas/SpringNote\"";
+        string[] s = app.Steps("click Canvas/ARPage/returnBtn", "field Prefabs/Relay/Notes isDefaultOn true", "see Relay", "wait 1", Model, "|", note, Model);
+        Assert.Contains("SpringIntro \"弹簧：断电时把衔铁拉回\"", s[0]);
+        Assert.Contains("TerminalIntro", s[0]);
+        Assert.DoesNotContain("SpringIntro", s[1]);
+        Assert.Contains("TerminalIntro", s[1]);
     }
 
     [Fact]
