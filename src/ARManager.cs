@@ -433,9 +433,9 @@ public class MyCompare : IComparer<string>
                     s4 += arr2[j];
                     j++;
                 }
-                // int.Parse throws on a digit run longer than int can hold, such as eleven digits.
-                if (int.Parse(s3) > int.Parse(s4)) return 1;
-                if (int.Parse(s3) < int.Parse(s4)) return -1;
+                // BigInteger holds a digit run of any length.
+                if (System.Numerics.BigInteger.Parse(s3) > System.Numerics.BigInteger.Parse(s4)) return 1;
+                if (System.Numerics.BigInteger.Parse(s3) < System.Numerics.BigInteger.Parse(s4)) return -1;
             }
             else
             {
@@ -445,8 +445,10 @@ public class MyCompare : IComparer<string>
                 j++;
             }
         }
-        // Equal-length strings whose numbers are equal count as equal, so "a01" and "a1b" differ
-        // only by length; "a01" vs "a1" returns 1.
+        // The string with characters left after the other ends sorts after it ("a01" before "a1b");
+        // otherwise the longer one sorts after ("a01" vs "a1" returns 1).
+        if (i < arr1.Length) return 1;
+        if (j < arr2.Length) return -1;
         if (arr1.Length == arr2.Length) return 0;
         else
         {

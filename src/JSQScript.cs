@@ -32,9 +32,9 @@ public class JSQScript :UnitySingleton<JSQScript>
                 // The int overload excludes its upper bound, so each digit runs from 0 to 9.
                 displayDigits[i] = Random.Range(0, 10);
             }
-            // The point goes in at the length of the text now shown, minus 3. For example, if
-            // "88.88" is showing (5 characters), the new digits "1234" become "12.34".
-            GetComponentInChildren<Text>().text = (Mathf.Floor(displayDigits[0]).ToString() + Mathf.Floor(displayDigits[1]).ToString() + Mathf.Floor(displayDigits[2]).ToString() + Mathf.Floor(displayDigits[3]).ToString()).Insert(GetComponentInChildren<Text>().text.Length - 3, ".");
+            // The point goes after the second digit, as in the display's "00.00": the new digits
+            // "1234" become "12.34".
+            GetComponentInChildren<Text>().text = (Mathf.Floor(displayDigits[0]).ToString() + Mathf.Floor(displayDigits[1]).ToString() + Mathf.Floor(displayDigits[2]).ToString() + Mathf.Floor(displayDigits[3]).ToString()).Insert(2, ".");
         }
     }
 

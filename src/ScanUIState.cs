@@ -20,8 +20,7 @@ public class ScanUIState : UGUIStateBehavier {
     public Text bookTitle;
 
     /// <summary>
-    /// Flash state is flipped before the request, so it can get out of step with the real torch if
-    /// SwitchFlash returns false.
+    /// Flash state, flipped only when SwitchFlash reports that the torch switched.
     /// </summary>
     private Boolean isOn = false;
 
@@ -79,10 +78,9 @@ public class ScanUIState : UGUIStateBehavier {
 
     private void Onclick_ToogleFlash()
     {
-        isOn = !isOn;
-
-        if (UnitySingleton<ARManager>.Instance.SwitchFlash(isOn))
+        if (UnitySingleton<ARManager>.Instance.SwitchFlash(!isOn))
         {
+            isOn = !isOn;
             // The icon changes only when the switch call reports success, so a failed toggle
             // leaves the old sprite.
             torchImage.sprite = isOn ? TurnOffImage : TurnOnImage;

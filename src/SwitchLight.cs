@@ -22,10 +22,10 @@ public class SwitchLight : MonoBehaviour
     /// </summary>
     public void SelectBtn()
     {
-        // Flipped before the call, so a failed switch leaves isOn out of step with the icon.
-        isOn = !isOn;
-        if (UnitySingleton<ARManager>.Instance.SwitchFlash(isOn))
+        // Flipped only when the switch succeeds, so isOn stays in step with the light and the icon.
+        if (UnitySingleton<ARManager>.Instance.SwitchFlash(!isOn))
         {
+            isOn = !isOn;
             GetComponent<Image>().sprite = isOn ? TurnOffImage : TurnOnImage;
         }
     }
