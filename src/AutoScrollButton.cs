@@ -32,7 +32,9 @@ public class AutoScrollButton : MonoBehaviour
 
         if (myData != null)
         {
-            tempNum = myData.bookList.Count;
+            // The books' buttons are made by the list overload, after the add button.
+            SpawnItems(myData.bookList);
+            return;
         }
 
         //修改中心页码

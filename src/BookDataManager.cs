@@ -56,9 +56,9 @@ public class BookDataManager : Singleton<BookDataManager>
     /// </summary>
     public void LoadDefaultBookList()
     {
-        // On Android, files inside the APK are addressed with a jar:file URL; File.Exists does not
-        // resolve such paths.
-        string path = "jar:file://" + Application.dataPath + "!/assets" + folderPath + defaultBookListName;
+        // The default list ships in the streaming assets folder; File.Exists reads it where that is a
+        // plain folder (not inside an Android APK, whose jar:file URL it does not resolve).
+        string path = Application.streamingAssetsPath + folderPath + defaultBookListName;
         Debug.Log(path);
         if (File.Exists(path))
         {
@@ -70,6 +70,7 @@ public class BookDataManager : Singleton<BookDataManager>
             }
             //一次性读取所有文本
             string data = sr.ReadToEnd();
+            sr.Close();
             if (data.Length > 0)        //如果读到了这个文件
             {
                 UnitySingleton<MainManager>.Instance.defaultBookListData = LocalBookListData.CreateFromJSON(data);   //为默认球调数据赋值
@@ -93,11 +94,16 @@ public class BookDataManager : Singleton<BookDataManager>
             }
             //一次性读取所有文本
             string data = sr.ReadToEnd();
+            sr.Close();
             // An empty file leaves the current shelf data unchanged.
             if (data.Length > 0)        //如果读到了这个文件
             {
                 UnitySingleton<MainManager>.Instance.myBookListData = LocalBookListData.CreateFromJSON(data);
             }
+        }
+        if (loadComplete != null)
+        {
+            loadComplete();
         }
     }
     /// <summary>
@@ -167,9 +173,9 @@ public class BookDataManager : Singleton<BookDataManager>
             yield return www;                                        //获取出来
             Texture2D tex2d = www.texture;
 
-            // A failed download gives no texture, so nothing is cached and the loading picture
-            // stays.
-            if (tex2d)
+            // A failed download's texture is only the engine's error picture, so nothing is cached
+            // and the loading picture stays.
+            if (www.error == null && tex2d)
             {
                 byte[] bytes = tex2d.EncodeToPNG();                  //把这个图片流转换为字节流文件，以便于存放到本地
                 // The PNG is cached under the same hash name that the exists check uses.
@@ -225,7 +231,7 @@ public class BookDataManager : Singleton<BookDataManager>
         yield return www;                                        //获取出来
         Texture2D tex2d = www.texture;
 
-        if (tex2d)
+        if (www.error == null && tex2d)
         {
             byte[] bytes = tex2d.EncodeToPNG();                  //把这个图片流转换为字节流文件，以便于存放到本地
             System.IO.File.WriteAllBytes(path + url.GetHashCode(), bytes);   //存到本地

@@ -305,6 +305,7 @@ public class BookMainUIState : UGUIStateBehavier
                 UnitySingleton<MainManager>.Instance.recentBookList.Add(tempOneBook);
 
                 temp.GetComponent<OneBook>().myBookInfo = tempOneBook;
+                temp.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
                 temp.GetComponent<OneBook>().bookStyle = 1;
                 myBook.Add(temp.GetComponent<OneBook>());
                 UnitySingleton<MainManager>.Instance.CheckSetBookState(tempOneBook);
@@ -312,6 +313,7 @@ public class BookMainUIState : UGUIStateBehavier
             }
         }
         emptyBook = Instantiate(oneBookEmpty, bookrackRoot);
+        emptyBook.GetComponent<OneBook>().ClickEvent = ReturnToStore;
         GetBookImage(myBook);
         CheckNeedDownload();
     }
@@ -570,14 +572,13 @@ public class BookMainUIState : UGUIStateBehavier
                 tempInfo.collect = (bool)_data.obj["collect"];
                 UnitySingleton<MainManager>.Instance.CheckSetBookState(tempInfo);
                 UnitySingleton<MainManager>.Instance.curBookInfo = new BookInfo(tempInfo);
-                for (var i = 0; i < UnitySingleton<MainManager>.Instance.recentBookList.Count; i++)
+                for (var i = 0; i < myBook.Count; i++)
                 {
-                    if (UnitySingleton<MainManager>.Instance.recentBookList[i].bookId ==
+                    if (myBook[i].myBookInfo.bookId ==
                         UnitySingleton<MainManager>.Instance.curBookId)
                     {
-                        // Takes myBook[i] at the recentBookList index; this holds only while the
-                        // two lists were filled together, and fails when the default list fills
-                        // myBook but not recentBookList.
+                        // The tile is found in myBook itself, so it stays right after a delete or
+                        // when the default list fills myBook but not recentBookList.
                         downloadAfterUpdateIcon = myBook[i].GetComponent<OneBook>().updateImage;
                     }
                 }

@@ -135,9 +135,14 @@ public class DownloadHintUIState : UGUIStateBehavier {
         else if (www2.isDone)
         {
             SuccessData mydata2 = UnitySingleton<MainManager>.Instance.myDecoder.SuccessDecoder(www2.text);
-            // From the store, flag the download, close the store and enter BookMainUIState. From
-            // the main book screen, pop back and let that screen start the download.
-            if (!isMainUI)
+            // A refused request starts nothing. From the store, flag the download, close the store
+            // and enter BookMainUIState. From the main book screen, pop back and let that screen
+            // start the download.
+            if (!mydata2.bizSucc)
+            {
+                Debug.Log("服务器请求报错：" + mydata2.errMsg);
+            }
+            else if (!isMainUI)
             {
                 UnitySingleton<MainManager>.Instance.needDownload = true;
                 UnitySingleton<UIManager>.Instance.myStoreUIState.OnExit(string.Empty);

@@ -55,7 +55,7 @@ public class TipsPnael : MonoBehaviour {
     {
         // Expects 0..1. The text is truncated, not rounded: 0.456 shows "45%" while the fill is
         // 0.456.
-        downloadProcess.text = (int)(_process * 100) % 100 + "%";
+        downloadProcess.text = (int)(_process * 100) + "%";
         downloadSlider.fillAmount = _process;
     }
 

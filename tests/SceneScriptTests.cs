@@ -55,11 +55,15 @@ public class SceneScriptTests
             "add AutoScrollButton", "add Image AutoScrollButton", "field AutoScrollButton bttonPrefab AutoScrollButton/Image",
             "send AutoScrollButton SpawnItems " + Books, "show AutoScrollButton",
             "add AutoScrollButton", "add Image AutoScrollButton[2]", "field AutoScrollButton[2] bttonPrefab AutoScrollButton[2]/Image",
-            "send AutoScrollButton[2] SpawnItems {\"bookList\":[]}", "show AutoScrollButton[2]")[0];
+            "send AutoScrollButton[2] SpawnItems {\"bookList\":[]}", "show AutoScrollButton[2]",
+            "add AutoScrollButton", "add Image AutoScrollButton[3]", "field AutoScrollButton[3] bttonPrefab AutoScrollButton[3]/Image",
+            "send AutoScrollButton[3] SpawnItems {\"bookList\":[{\"bookName\":\"C\",\"bookImg\":\"http://203.0.113.15:8080/img/10003.png\"}]}", "show AutoScrollButton[3]")[0];
         Assert.Contains("txt \"7\"", s);
         Assert.Contains("  prefabItem(Clone)\n    txt \"3\"\n  prefabItem(Clone)\n    txt \"5\"\n  prefabItem(Clone)\n    txt \"8\"\n--", s);
         Assert.Contains("AutoScrollButton Carousel(3 items, centre: A)\n  Image\n  AddBtn sprite=addImage scale=(0.8,0.8,1)\n  A sprite=10001.png\n  B sprite=10002.png", s);
         Assert.Contains("AutoScrollButton Carousel(1 items, centre: AddBtn)\n  Image\n  AddBtn sprite=addImage\n--", s);
+        Assert.Contains("AutoScrollButton Carousel(2 items, centre: C)\n  Image\n  AddBtn sprite=addImage", s);
+        Assert.Contains("\n  C sprite=10003.png", s);
     }
 
     [Fact]

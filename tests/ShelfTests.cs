@@ -53,6 +53,68 @@ public class BookshelfTests
         Assert.False(File.Exists(Path.Combine(app.Persistent, "10001.u3d")));
     }
 
+    [Fact]
+    public void AfterSignOutTheGuestShelfOpensADefaultBook()
+    {
+        using var app = new AppSession();
+        app.Shelf("10003", "10002", "10001");
+        app.LogIn();
+        string screen = app.End("click Canvas/HomePageState/bookTrackBt", "click Canvas/BookMainUIState/userBtn", "click Canvas/UserUIState/quitLoginBtn",
+            "send \"" + Rack + "\" OnClickOneBook", "show Canvas");
+        Assert.Contains("bookTitle \"" + app.Book1().bookName + "\"", screen);
+        Assert.DoesNotContain("Exception", screen);
+    }
+
+    [Theory]
+    [InlineData("BookItem(Clone)", "ScanUIState")]
+    [InlineData("EmptyBookItem(Clone)", "StoreUIState")]
+    public void ReloadedLocalShelfTilesTakeTheirClick(string tile, string next)
+    {
+        using var app = new AppSession();
+        var b = app.Book1();
+        app.Cache(("10001", b.bundle, b.bundleMd5));
+        var saved = new BookInfo { bookId = b.bookId, bookPublish = b.bookPublish, bookImg = b.bookImg, downloadUrl = b.downloadUrl, bookMd5 = b.bundleMd5 };
+        File.WriteAllText(Path.Combine(app.Persistent, "JsonTest", "localbooklist.json"), new LocalBookListData { bookList = { saved } }.SaveToString());
+        app.LogIn();
+        string screen = app.End("click Canvas/HomePageState/bookTrackBt", "send Canvas/BookMainUIState ReloadLocalBook",
+            "send \"Canvas/BookMainUIState/bookrackRoot/" + tile + "\" OnClickOneBook", "show Canvas");
+        Assert.Contains("\n  " + next, screen);
+        Assert.DoesNotContain("BookMainUIState", screen);
+    }
+
+    [Fact]
+    public void DownloadRefusedByTheServerStartsNothing()
+    {
+        using var app = new AppSession();
+        app.LogIn();
+        app.OpenDetail();
+        lock (app.Server.Sync)
+        {
+            app.Server.Books.Clear();
+        }
+        string screen = app.End("send Canvas/DownloadHintUIState OnEnter x", "send Canvas/DownloadHintUIState Onclick_ConfirmBtn", "show Canvas");
+        Assert.Contains("\n  StoreUIState", screen);
+        Assert.Contains("\n  BookDetailUIState", screen);
+        Assert.DoesNotContain("BookMainUIState", screen);
+    }
+
+    [Fact]
+    public void AFullDownloadShowsAHundredPercent()
+    {
+        using var app = new AppSession();
+        app.Start();
+        string screen = app.End("send Canvas/TipsPnael DownloadPanelEnter", "send Canvas/TipsPnael UpdataDownloadProcess 1", "show Canvas/TipsPnael");
+        Assert.Contains("downloadSlider\n    downloadTitle\n    downloadProcess \"100%\"", screen);
+    }
+
+    [Fact]
+    public void TheDefaultBookListLoadsFromTheAppsFiles()
+    {
+        using var app = new AppSession();
+        app.Start();
+        Assert.Contains("默认书籍加载完成", app.End("send BookDataManager LoadDefaultBookList"));
+    }
+
     /// <summary>Keeps the server from answering any further request for that many seconds.</summary>
     static void HoldServer(AppSession app, int seconds)
     {
