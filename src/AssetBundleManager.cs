@@ -124,9 +124,9 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
             UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("书籍资源下载成功");
             UnitySingleton<UIManager>.Instance.myTipsPnael.SetDownloadTitle("加载资源");
             byte[] bytes = wwwNat.bytes;
-            // Bytes divided by seconds, so 2,000,000 bytes in 4 s logs "500000.00m/s"; the unit
-            // label is not converted.
-            float bytesSpeed = bytes.Length / (Time.time - timer);
+            // Bytes turned into megabytes and divided by seconds, so 2,097,152 bytes in 4 s logs
+            // "0.50m/s".
+            float bytesSpeed = bytes.Length / 1024f / 1024f / (Time.time - timer);
             Singleton<DataStatisticsManager>.Instance.UploadbookDownSpeed(_bundleName.bookId, bytesSpeed.ToString("f2") + "m/s");
             // The bundle is loaded only to prove the bytes are a valid bundle before they are
             // written; it is unloaded again below.
@@ -186,13 +186,21 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
                 // saved file.
                 ab.Unload(true);
             }
+            else
+            {
+                Debug.Log("下载的资源不是AB包");
+                Singleton<DataStatisticsManager>.Instance.UploadbookDownFail(_bundleName.bookId);
+            }
         }
+        wwwNat.Dispose();
         UnitySingleton<UIManager>.Instance.myTipsPnael.DownloadPanelExit();
     }
     public void CancelDownload()
     {
         Debug.Log("取消下载啦");
-        // Stopping the coroutine skips DownloadPanelExit and leaves wwwNat undisposed.
+        // Stopping the coroutine skips its DownloadPanelExit, so the request is aborted here;
+        // TipsPnael.DownloadCancel closes the panel after this handler.
         StopCoroutine("NatDownloadBookAssetBundle");
+        wwwNat.Dispose();
     }
 }

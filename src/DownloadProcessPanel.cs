@@ -29,8 +29,8 @@ public class DownloadProcessPanel : MonoBehaviour
 	}
     public void UpdataProcess(float _process)
     {
-        // The cast truncates before the modulo, so 0.375 displays as 37%, not rounded to 38.
-        myProcess.text = "进度：" + (int)(_process * 100) % 100 + "%";
+        // The cast truncates, so 0.375 displays as 37%, not rounded to 38.
+        myProcess.text = "进度：" + (int)(_process * 100) + "%";
     }
 
     public void Exit()

@@ -166,6 +166,7 @@ public class BookInfo
         this.author = _info.author;
         this.bookState = _info.bookState;
         this.bookDes = _info.bookDes;
+        this.bookMd5 = _info.bookMd5;
         this.alreadyBuy = _info.alreadyBuy;
         this.heatCount = _info.heatCount;
         this.pricePoint = _info.pricePoint;
