@@ -102,11 +102,20 @@ public class ActiveBookUIState : UGUIStateBehavier {
         }
         else if (www.isDone)
         {
-            UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
-            cdkInput.text = "请输入专属激活码以激活该功能";
-            // Refreshes the school book list before returning to the previous screen.
-            UnitySingleton<UIManager>.Instance.mySchoolUIState.CheckBookSchool();
-            UIFSM.Pop();
+            // A refused add shows the server's message and the screen stays.
+            SuccessData result = UnitySingleton<MainManager>.Instance.myDecoder.SuccessDecoder(www.text);
+            if (!result.bizSucc)
+            {
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip(result.errMsg);
+            }
+            else
+            {
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
+                cdkInput.text = "请输入专属激活码以激活该功能";
+                // Refreshes the school book list before returning to the previous screen.
+                UnitySingleton<UIManager>.Instance.mySchoolUIState.CheckBookSchool();
+                UIFSM.Pop();
+            }
         }
     }
 

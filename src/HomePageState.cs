@@ -74,7 +74,7 @@ public class HomePageState : UGUIStateBehavier
 	{
 		gameObject.SetActive (true);
         Debug.Log("enter");
-        // Only the newest list is handled on entry. Once filled, it is not fetched again, and only
+        // Only the newest list is fetched on entry. Once filled, it is not fetched again, and only
         // the download states of its books are rechecked.
         if (myNewestShopBook.Count == 0)
         {
@@ -84,6 +84,11 @@ public class HomePageState : UGUIStateBehavier
         {
             ReCheckSetBook(myNewestShopBook);
         }
+        // Cover loads stopped on leaving start again for the books still showing the loading
+        // picture.
+        Sprite loading = Singleton<BookDataManager>.Instance.loadingPic;
+        GetBookImage(myNewestShopBook.FindAll(book => book.bookImg.sprite == loading));
+        GetBookImage(myHotestShopBook.FindAll(book => book.bookImg.sprite == loading));
     }
 
     public override void OnExit(string nextState)

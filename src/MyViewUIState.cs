@@ -45,6 +45,11 @@ public class MyViewUIState : UGUIStateBehavier
         {
             ReCheckSetBook(myShopBook);
         }
+        // Cover loads stopped on leaving start again for the books still showing the loading
+        // picture.
+        Sprite loading = Singleton<BookDataManager>.Instance.loadingPic;
+        GetBookImage(myShopBook.FindAll(book => book.bookImg.sprite == loading));
+        GetBookImage(myCollectBook.FindAll(book => book.bookImg.sprite == loading));
 
     }
 

@@ -227,9 +227,17 @@ public class SchoolDistrictUIState : UGUIStateBehavier
         }
         else if (www.isDone)
         {
-            CheckBookSchool();
-            UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
-            HideActivePanel();
+            SuccessData result = UnitySingleton<MainManager>.Instance.myDecoder.SuccessDecoder(www.text);
+            if (!result.bizSucc)
+            {
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip(result.errMsg);
+            }
+            else
+            {
+                CheckBookSchool();
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
+                HideActivePanel();
+            }
         }
     }
     public void ShowActivePanel()

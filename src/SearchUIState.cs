@@ -84,7 +84,8 @@ public class SearchUIState : UGUIStateBehavier {
             {
                 RectTransform rootTrans = bookSearchRoot.GetComponent<RectTransform>();
                 // The previous results are destroyed before new ones are added, so repeated
-                // searches do not stack.
+                // searches do not stack; their pending cover loads are stopped first, as on exit.
+                BookDataManager.Instance.StopAllCoroutines();
                 CleanBookList(searchBook);
                 if (booklistdata.listObject.Count > 0)
                 {

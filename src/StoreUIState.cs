@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Store screen state. It loads the full book list and the per-publisher lists once each, and on
-/// later visits only refreshes the state of the book items it already built.
+/// later visits refreshes the state of the book items it already built and loads the covers that
+/// did not finish.
 /// </summary>
 public class StoreUIState : UGUIStateBehavier
 {
@@ -86,6 +87,11 @@ public class StoreUIState : UGUIStateBehavier
             // can change while another screen is open.
             ReCheckSetBook();
         }
+        // Cover loads stopped on leaving start again for the books still showing the loading
+        // picture.
+        Sprite loading = Singleton<BookDataManager>.Instance.loadingPic;
+        GetBookImage(myShopBook.FindAll(book => book.bookImg.sprite == loading));
+        GetBookImage(myPublisherBook.FindAll(book => book.bookImg.sprite == loading));
     }
 
 

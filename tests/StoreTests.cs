@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Backend;
 using Xunit;
 
@@ -84,6 +85,30 @@ static class StoreSteps
         return http.PostAsync("http://127.0.0.1:" + app.Server.Port + "/fyapp/" + path, body).Result.Content.ReadAsStringAsync().Result;
     }
 
+    /// <summary>Every book gets a new cover address; the first new cover asked for is answered only once a
+    /// later request comes, or after that many seconds. While it is held the app takes the next command
+    /// after 30 s (15 s after the command and 15 s after the harness's sync).</summary>
+    public static void HoldFirstCover(this AppSession app, int seconds)
+    {
+        var later = new ManualResetEventSlim();
+        int held = 0;
+        lock (app.Server.Sync)
+        {
+            app.Server.Books.ForEach(b => b.bookImg += "?v=2");
+        }
+        app.Server.Log = line =>
+        {
+            if (line.Contains("?v=2") && Interlocked.Exchange(ref held, 1) == 0)
+            {
+                later.Wait(seconds * 1000);
+            }
+            else if (Volatile.Read(ref held) == 1)
+            {
+                later.Set();
+            }
+        };
+    }
+
     public static int Points(this AppSession app, string userId = "20001")
     {
         lock (app.Server.Sync)
@@ -135,6 +160,19 @@ public class HomeAndStoreTests
         Assert.Empty(StoreSteps.Names(steps[2][1]));
         Assert.Equal(Books(0), StoreSteps.Names(steps[2][0]));
         Assert.Equal(Books(2), StoreSteps.Names(steps[2][2]));
+    }
+
+    [Fact]
+    public void StoreCoversStoppedByLeavingLoadOnReturn()
+    {
+        using var app = new AppSession();
+        app.LogIn();
+        app.HoldFirstCover(60);
+        app.Do("click Canvas/HomePageState/storeBtn");
+        string screen = app.End("click Canvas/StoreUIState/bookrackBtn", "click Canvas/BookMainUIState/storeBtn",
+            "show Canvas/StoreUIState/bookRecommendedRoot");
+        Assert.Equal(7, Regex.Matches(screen, "bookImg sprite=").Count);
+        Assert.DoesNotContain("loadingPic", screen);
     }
 
     [Fact]
@@ -383,6 +421,23 @@ public class PointsTests
     }
 
     [Fact]
+    public void RecentCoversStoppedByLeavingLoadOnReturn()
+    {
+        using var app = new AppSession();
+        lock (app.Server.Sync)
+        {
+            app.Server.RecentReading["20001"] = new() { "10002", "10003" };
+        }
+        app.LogIn();
+        app.HoldFirstCover(35);
+        app.Do("click Canvas/HomePageState/perCenterBtn", "click Canvas/PersonalCenterState/myViewBtn");
+        string screen = app.End("click Canvas/MyViewUIState/backButton", "click Canvas/PersonalCenterState/myViewBtn",
+            "show Canvas/MyViewUIState/bookRecommendedRoot");
+        Assert.Equal(2, Regex.Matches(screen, "bookImg sprite=").Count);
+        Assert.DoesNotContain("loadingPic", screen);
+    }
+
+    [Fact]
     public void ServerCallBackPaysOnlyOnStatusZeroAndOnlyOnce()
     {
         using var app = new AppSession();
@@ -441,6 +496,22 @@ public class SchoolAndSettingsTests
         {
             Assert.Empty(app.Server.CdkActivations);
         }
+    }
+
+    [Fact]
+    public void CodeForABookTheShelfRefusesShowsTheServerErrorAndStays()
+    {
+        using var app = new AppSession();
+        lock (app.Server.Sync)
+        {
+            app.Server.Cdks.Add(new Cdk { cdk = "ZS99999A", bookId = "99999" });
+        }
+        ActivateScreen(app);
+        string screen = app.End("type Canvas/ActiveBookUIState/cdkInput ZS99999A", "click Canvas/ActiveBookUIState/activeBookBt",
+            "show Canvas/TipsPnael", "show Canvas/ActiveBookUIState");
+        Assert.Contains("infoText \"图书不存在\"", screen);
+        Assert.DoesNotContain("激活成功", screen);
+        Assert.Contains("activeBookBt [button]", screen);
     }
 
     [Fact]
