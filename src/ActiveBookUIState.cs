@@ -111,7 +111,7 @@ public class ActiveBookUIState : UGUIStateBehavier {
             else
             {
                 UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
-                cdkInput.text = "请输入专属激活码以激活该功能";
+                cdkInput.text = string.Empty;
                 // Refreshes the school book list before returning to the previous screen.
                 UnitySingleton<UIManager>.Instance.mySchoolUIState.CheckBookSchool();
                 UIFSM.Pop();

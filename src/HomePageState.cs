@@ -124,6 +124,11 @@ public class HomePageState : UGUIStateBehavier
     IEnumerator WaitForBookShop(WWW www,List<OneBook> books,Transform root)
     {
         yield return www;
+        // A second fetch started before the first reply filled the list adds nothing.
+        if (books.Count > 0)
+        {
+            yield break;
+        }
         if (www.error != null)
         {
             Debug.Log("failed to requet" + www.error);
@@ -166,6 +171,7 @@ public class HomePageState : UGUIStateBehavier
                         Debug.Log("bookId:"+temInfo.bookId);
                         if (temInfo.bookId == null)
                         {
+                            Destroy(tempGame);
                             continue;
                         }
                         // The first info seen for a book id is kept. A later list that holds the

@@ -116,9 +116,10 @@ public class MyViewUIState : UGUIStateBehavier
                         temInfo.heatCount = (string)tem["heat"];
                         temInfo.downloadUrl = (string)tem["downloadUrl"];
                         Debug.Log("bookId:" + temInfo.bookId);
-                        // Entries without a book id are not added to books.
+                        // Entries without a book id are not added to books, and their card is removed.
                         if (temInfo.bookId == null)
                         {
+                            Destroy(tempGame);
                             continue;
                         }
                         // The first info seen for a book id is kept. Later duplicates do not
@@ -197,7 +198,7 @@ public class MyViewUIState : UGUIStateBehavier
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             //按下返回键
-            Onclick_BookrackBtn();
+            OnBackButtonClick();
         }
     }
     void Onclick_BookrackBtn()

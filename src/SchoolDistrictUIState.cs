@@ -96,6 +96,7 @@ public class SchoolDistrictUIState : UGUIStateBehavier
                         Debug.Log("bookId:" + newBookInfo.bookId);
                         if (newBookInfo.bookId == null)
                         {
+                            Destroy(oneBookController);
                             continue;
                         }
                         if (!UnitySingleton<MainManager>.Instance.shopBookInfoList.ContainsKey(newBookInfo.bookId))

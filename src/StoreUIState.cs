@@ -120,6 +120,11 @@ public class StoreUIState : UGUIStateBehavier
     IEnumerator WaitForBookShop(WWW www, Transform root, List<OneBook> books)
     {
         yield return www;
+        // A second fetch started before the first reply filled the list adds nothing.
+        if (books.Count > 0)
+        {
+            yield break;
+        }
         if (www.error != null)
         {
             print("failed to requet" + www.error);
@@ -147,9 +152,8 @@ public class StoreUIState : UGUIStateBehavier
 
                         print("书籍列表：" + hashtable["bookName"]);
 
-                        // The item is instantiated before bookId is checked, so an entry without a
-                        // bookId leaves an empty item under root. That item is never added to
-                        // books.
+                        // The item is instantiated before bookId is checked; an entry without a
+                        // bookId has its item destroyed again and is not added to books.
                         GameObject go = Instantiate(oneBookPre, root);
 
                         BookInfo bookInfo = new BookInfo();
@@ -179,7 +183,10 @@ public class StoreUIState : UGUIStateBehavier
                             }
                         }
                         else
+                        {
+                            Destroy(go);
                             continue;
+                        }
 
                         go.GetComponent<OneBook>().myBookInfo = bookInfo;
                         go.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
@@ -237,6 +244,11 @@ public class StoreUIState : UGUIStateBehavier
     IEnumerator WaitForPulisherBook(WWW www, Transform root, List<OneBook> books)
     {
         yield return www;
+        // A second fetch started before the first reply filled the list adds nothing.
+        if (books.Count > 0)
+        {
+            yield break;
+        }
         if (www.error != null)
         {
             print("failed to requet" + www.error);
@@ -298,7 +310,10 @@ public class StoreUIState : UGUIStateBehavier
                                 }
                             }
                             else
+                            {
+                                Destroy(go2);
                                 continue;
+                            }
 
                             go2.GetComponent<OneBook>().myBookInfo = bookInfo;
                             go2.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
@@ -308,13 +323,13 @@ public class StoreUIState : UGUIStateBehavier
                             go2.GetComponent<OneBook>().updateImage.SetActive(false);
                             books.Add(go2.GetComponent<OneBook>());
                             MainManager.Instance.StoreCheckSetBookState(bookInfo);
-
-                            //将toggle和本地书籍的容器绑定关联
-                            go.GetComponent<Toggle>().onValueChanged.AddListener((bool isOn) => {
-                                holder.SetActive(isOn);               
-                            });
-                            publisherTolggles.Add(go.GetComponent<Toggle>());
                         }
+
+                        //将toggle和本地书籍的容器绑定关联
+                        go.GetComponent<Toggle>().onValueChanged.AddListener((bool isOn) => {
+                            holder.SetActive(isOn);               
+                        });
+                        publisherTolggles.Add(go.GetComponent<Toggle>());
                     }
                 }
 
