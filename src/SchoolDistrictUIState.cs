@@ -96,6 +96,7 @@ public class SchoolDistrictUIState : UGUIStateBehavier
                         Debug.Log("bookId:" + newBookInfo.bookId);
                         if (newBookInfo.bookId == null)
                         {
+                            Destroy(oneBookController);
                             continue;
                         }
                         if (!UnitySingleton<MainManager>.Instance.shopBookInfoList.ContainsKey(newBookInfo.bookId))
@@ -227,9 +228,17 @@ public class SchoolDistrictUIState : UGUIStateBehavier
         }
         else if (www.isDone)
         {
-            CheckBookSchool();
-            UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
-            HideActivePanel();
+            SuccessData result = UnitySingleton<MainManager>.Instance.myDecoder.SuccessDecoder(www.text);
+            if (!result.bizSucc)
+            {
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip(result.errMsg);
+            }
+            else
+            {
+                CheckBookSchool();
+                UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("激活成功！");
+                HideActivePanel();
+            }
         }
     }
     public void ShowActivePanel()
