@@ -64,7 +64,7 @@ public class BookMainUIState : UGUIStateBehavier
         gameObject.SetActive(true);
         // An accountType of 0 means no logged-in user; no shelf request is sent then and the shelf
         // shows the default books.
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             Debug.Log("nouser");
             StartCoroutine(LoadDefaultBooks());
@@ -423,7 +423,7 @@ public class BookMainUIState : UGUIStateBehavier
     {
         CleanBookList(myBook);
         Destroy(emptyBook);
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             StartCoroutine(LoadDefaultBooks());
         }
@@ -459,7 +459,7 @@ public class BookMainUIState : UGUIStateBehavier
     #region 按钮点击事件
     public void Onclick_UserBtn()
     {
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
             UIFSM.Trigger("Login");
@@ -494,7 +494,7 @@ public class BookMainUIState : UGUIStateBehavier
     {
         // Both branches go to the store; a guest also has the login prompt flagged, which the
         // store can show later.
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
             UIFSM.Trigger("GoBookStore");
@@ -507,7 +507,7 @@ public class BookMainUIState : UGUIStateBehavier
 
     public void OnClickEmptyBook(BookInfo _bookinfo)
     {
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
             UIFSM.Trigger("Login");

@@ -36,7 +36,7 @@ public class LocalBookPanel : MonoBehaviour
    
         RectTransform rect = bookMyBookRoot.GetComponent<RectTransform>();
         //游客模式
-        if (MainManager.Instance.myUser.accountType == 0)
+        if (MainManager.Instance.myUser.accountType == AccountType.Visitor)
         {
             //生成本地默认书籍
             foreach (BookInfo info in MainManager.Instance.defaultBookListData.bookList)
@@ -164,7 +164,7 @@ public class LocalBookPanel : MonoBehaviour
         {
             // A guest has no server copy, so only the local files and the entry in the local list
             // are removed.
-            if (MainManager.Instance.myUser.accountType == 0)
+            if (MainManager.Instance.myUser.accountType == AccountType.Visitor)
             {
                 for (int i = 0; i < selectBooks.Count; i++)
                 {
