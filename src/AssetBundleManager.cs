@@ -161,9 +161,9 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
                         string tempMd5 = natBundleUrl.Remove(0, "http://203.0.113.15:8080/book/".Length);
                         tempMd5 = tempMd5.Remove(tempMd5.Length - 4, ".u3d".Length);    //UI显示的书籍的Md5（最新的）
                         item.bookMd5 = tempMd5;
-                        item.bookState = 1;
+                        item.bookState = BookState.Localized;
                         UnitySingleton<MainManager>.Instance.curBookInfo.bookMd5 = tempMd5;
-                        UnitySingleton<MainManager>.Instance.curBookInfo.bookState = 1;
+                        UnitySingleton<MainManager>.Instance.curBookInfo.bookState = BookState.Localized;
                         Singleton<BookDataManager>.Instance.SaveLocalJson();
                         break;
                     }
@@ -173,12 +173,12 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
                 if (isNewBook == false)
                 {
                     BookInfo bookInfo = new BookInfo(_bundleName);
-                    bookInfo.bookState = 1;
+                    bookInfo.bookState = BookState.Localized;
                     string tempMd5 = natBundleUrl.Remove(0, "http://203.0.113.15:8080/book/".Length);
                     tempMd5 = tempMd5.Remove(tempMd5.Length - 4, ".u3d".Length);    //UI显示的书籍的Md5（最新的）
                     bookInfo.bookMd5 = tempMd5;
                     UnitySingleton<MainManager>.Instance.curBookInfo.bookMd5 = tempMd5;
-                    UnitySingleton<MainManager>.Instance.curBookInfo.bookState = 1;
+                    UnitySingleton<MainManager>.Instance.curBookInfo.bookState = BookState.Localized;
                     UnitySingleton<MainManager>.Instance.myBookListData.bookList.Add(bookInfo);
                     Singleton<BookDataManager>.Instance.SaveLocalJson();
                 }

@@ -388,13 +388,13 @@ public class BookMainUIState : UGUIStateBehavier
     {
         // bookState is set by CheckSetBookState: 0 shows the download mark, 1 shows neither, and
         // any other value shows the update mark.
-        if (_oneBook.myBookInfo.bookState == 0)
+        if (_oneBook.myBookInfo.bookState == BookState.NotDownload)
         //本地未存储也未打开
         {
             _oneBook.downloadImage.SetActive(true);
             _oneBook.updateImage.SetActive(false);
         }
-        else if (_oneBook.myBookInfo.bookState == 1)
+        else if (_oneBook.myBookInfo.bookState == BookState.Localized)
         //本地已存储未打开
         {
             _oneBook.downloadImage.SetActive(false);
@@ -598,7 +598,7 @@ public class BookMainUIState : UGUIStateBehavier
         // other local book is loaded straight from its bundle.
         if (UnitySingleton<MainManager>.Instance.CheckLocalHasBook(UnitySingleton<MainManager>.Instance.curBookId))
         {
-            if (UnitySingleton<MainManager>.Instance.curBookInfo.bookState == 2)
+            if (UnitySingleton<MainManager>.Instance.curBookInfo.bookState == (int)BookStateTag._DownloadedButOld)
             {
                 ShowDownload();
             }

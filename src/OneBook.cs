@@ -85,7 +85,7 @@ public class OneBook : MonoBehaviour
         {
             // On the bookrack, covers are greyed out for books that are not downloaded (state 0)
             // or that have an update (state 2).
-            if (myBookInfo.bookState == 0 || myBookInfo.bookState == 2)
+            if (myBookInfo.bookState == BookState.NotDownload || myBookInfo.bookState == (int)BookStateTag._DownloadedButOld)
             {
                 bookImg.color = new Color(0.5f, 0.5f, 0.5f, 1);
             }
