@@ -54,7 +54,7 @@ public class OneBook : MonoBehaviour
                 publisher.text = "出版社：" + (myBookInfo.bookPublish.Length > 6 ? myBookInfo.bookPublish.Substring(0, 6) + "..." : myBookInfo.bookPublish);
             }
         }
-        else if (bookStyle == 2)
+        else if (bookStyle == BookStyle.SearchStyle)
         {
             bookName.text = myBookInfo.bookName;
             if (bookAuthor)
