@@ -17,14 +17,14 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
     {
     }
 
-    public void TryGetBundle(BookInfo _bundleName)
+    public void TryGetBundle(BookInfo _bookInfo)
     {
-        StartCoroutine(UnityWebRequestGetBundle(_bundleName));
+        StartCoroutine(LoadLocalBundle(_bookInfo));
     }
 
-    IEnumerator UnityWebRequestGetBundle(BookInfo _bundleName)
+    IEnumerator LoadLocalBundle(BookInfo _bookInfo)
     {
-        string natPath = _bundleName.downloadUrl;
+        string natPath = _bookInfo.downloadUrl;
         string[] natPath_Split = natPath.Split("/".ToCharArray());
         // The server file name is the MD5 of the bundle plus ".u3d"; the last path segment minus
         // those 4 characters is the expected checksum.
@@ -33,15 +33,15 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
         Debug.Log("natPath:" + natPath);
         Debug.Log("natMd5:" + natMd5);
 
-        localPath = "file:///" + Application.persistentDataPath + "/" + _bundleName.bookId + ".u3d";
-        string localPath1 = Application.persistentDataPath + "/" + _bundleName.bookId + ".u3d";      //book_id为本地Ab包路径
+        localPath = "file:///" + Application.persistentDataPath + "/" + _bookInfo.bookId + ".u3d";
+        string localFilePath = Application.persistentDataPath + "/" + _bookInfo.bookId + ".u3d";      //book_id为本地Ab包路径
         Debug.Log(localPath);
 
         // No cached bundle: go straight to a network download instead of loading locally.
-        if (!File.Exists(localPath1))
+        if (!File.Exists(localFilePath))
         {
             UnitySingleton<UIManager>.Instance.myTipsPnael.HideWaitNatText();
-            StartNatDownloadBookAssetBundle(_bundleName);
+            StartNatDownloadBookAssetBundle(_bookInfo);
             yield break;
         }
 
@@ -83,7 +83,7 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
                 AssetBundle ab = AssetBundle.LoadFromMemory(content);
                 if (ab)
                 {
-                    UnitySingleton<ARManager>.Instance.StartAR(_bundleName.bookId, ab);
+                    UnitySingleton<ARManager>.Instance.StartAR(_bookInfo.bookId, ab);
                 }
                 else
                 {
@@ -95,17 +95,17 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
         wwwLocal.Dispose();
     }
 
-    public void StartNatDownloadBookAssetBundle(BookInfo _bundleName)
+    public void StartNatDownloadBookAssetBundle(BookInfo _bookInfo)
     {
         // Started by name so CancelDownload can stop it with StopCoroutine by the same string.
-        StartCoroutine("NatDownloadBookAssetBundle", _bundleName);
+        StartCoroutine("NatDownloadBookAssetBundle", _bookInfo);
     }
-    IEnumerator NatDownloadBookAssetBundle(BookInfo _bundleName)
+    IEnumerator NatDownloadBookAssetBundle(BookInfo _bookInfo)
     {
         UnitySingleton<UIManager>.Instance.myTipsPnael.DownloadPanelEnter(CancelDownload);
         float timer = Time.time;
-        string natBundleUrl = _bundleName.downloadUrl;
-        string downloadPath = Application.persistentDataPath + "/" + _bundleName.bookId + ".u3d";
+        string natBundleUrl = _bookInfo.downloadUrl;
+        string downloadPath = Application.persistentDataPath + "/" + _bookInfo.bookId + ".u3d";
         UnitySingleton<UIManager>.Instance.myTipsPnael.SetDownloadTitle("下载资源");
         Debug.Log("下载地址：" + natBundleUrl);
         wwwNat = new WWW(natBundleUrl);
@@ -117,7 +117,7 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
         if (wwwNat.error != null)
         {
             Debug.Log("failed to requet" + wwwNat.error);
-            Singleton<DataStatisticsManager>.Instance.UploadbookDownFail(_bundleName.bookId);
+            Singleton<DataStatisticsManager>.Instance.UploadbookDownFail(_bookInfo.bookId);
         }
         else if (wwwNat.isDone)
         {
@@ -127,7 +127,7 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
             // Bytes turned into megabytes and divided by seconds, so 2,097,152 bytes in 4 s logs
             // "0.50m/s".
             float bytesSpeed = bytes.Length / 1024f / 1024f / (Time.time - timer);
-            Singleton<DataStatisticsManager>.Instance.UploadbookDownSpeed(_bundleName.bookId, bytesSpeed.ToString("f2") + "m/s");
+            Singleton<DataStatisticsManager>.Instance.UploadbookDownSpeed(_bookInfo.bookId, bytesSpeed.ToString("f2") + "m/s");
             // The bundle is loaded only to prove the bytes are a valid bundle before they are
             // written; it is unloaded again below.
             AssetBundle ab = AssetBundle.LoadFromMemory(bytes);
@@ -150,12 +150,12 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
                 UnitySingleton<UIManager>.Instance.myTipsPnael.SetDownloadTitle("保存资源到本地");
                 File.WriteAllBytes(downloadPath, bytes);                     //将bytes内容写入path目录
                 //修改当前书籍状态
-                bool isNewBook = false;
+                bool isOnShelf = false;
                 foreach (var item in UnitySingleton<MainManager>.Instance.myBookListData.bookList)
                 {
-                    if (item.bookId == _bundleName.bookId)
+                    if (item.bookId == _bookInfo.bookId)
                     {
-                        isNewBook = true;
+                        isOnShelf = true;
                         // The prefix length must match the download URL's prefix exactly, or the
                         // stored MD5 will be cut wrong.
                         string tempMd5 = natBundleUrl.Remove(0, "http://203.0.113.15:8080/book/".Length);
@@ -170,9 +170,9 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
                 }
                 // Books not yet on the shelf are added, so the shelf JSON always lists every
                 // downloaded bundle.
-                if (isNewBook == false)
+                if (isOnShelf == false)
                 {
-                    BookInfo bookInfo = new BookInfo(_bundleName);
+                    BookInfo bookInfo = new BookInfo(_bookInfo);
                     bookInfo.bookState = BookState.Localized;
                     string tempMd5 = natBundleUrl.Remove(0, "http://203.0.113.15:8080/book/".Length);
                     tempMd5 = tempMd5.Remove(tempMd5.Length - 4, ".u3d".Length);    //UI显示的书籍的Md5（最新的）
@@ -189,7 +189,7 @@ public class AssetBundleManager : UnitySingleton<AssetBundleManager>
             else
             {
                 Debug.Log("下载的资源不是AB包");
-                Singleton<DataStatisticsManager>.Instance.UploadbookDownFail(_bundleName.bookId);
+                Singleton<DataStatisticsManager>.Instance.UploadbookDownFail(_bookInfo.bookId);
             }
         }
         wwwNat.Dispose();
