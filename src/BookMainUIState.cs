@@ -181,12 +181,12 @@ public class BookMainUIState : UGUIStateBehavier
             {
                 Debug.Log("本地书籍：" + item.bookName);
                 var temp = Instantiate(oneBookPre, bookrackRoot);
-                var tempOneBook = new BookInfo(item);
-                temp.GetComponent<OneBook>().myBookInfo = tempOneBook;
+                var tempInfo = new BookInfo(item);
+                temp.GetComponent<OneBook>().myBookInfo = tempInfo;
                 temp.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
                 temp.GetComponent<OneBook>().bookStyle = 1;
                 myBook.Add(temp.GetComponent<OneBook>());
-                UnitySingleton<MainManager>.Instance.CheckSetBookState(tempOneBook);
+                UnitySingleton<MainManager>.Instance.CheckSetBookState(tempInfo);
                 SetBookStateIcon(temp.GetComponent<OneBook>());
             }
         }
@@ -240,36 +240,36 @@ public class BookMainUIState : UGUIStateBehavier
                     {
                         Debug.Log("最近阅读：" + item["bookName"]);
                         var temp = Instantiate(oneBookPre, bookrackRoot);
-                        var tempOneBook = new BookInfo();
+                        var tempInfo = new BookInfo();
 
-                        tempOneBook.bookId = (string)item["bookId"];
-                        tempOneBook.bookName = (string)item["bookName"];
-                        tempOneBook.bookPublish = (string)item["bookPublish"];
-                        tempOneBook.bookImg = (string)item["bookImg"];
-                        tempOneBook.bookSize = (string)item["bookSize"];
+                        tempInfo.bookId = (string)item["bookId"];
+                        tempInfo.bookName = (string)item["bookName"];
+                        tempInfo.bookPublish = (string)item["bookPublish"];
+                        tempInfo.bookImg = (string)item["bookImg"];
+                        tempInfo.bookSize = (string)item["bookSize"];
                         // heat is read twice: parsed to an int for recommendationDegree and kept
                         // as text for heatCount; a non-numeric value makes int.Parse throw and
                         // stops this coroutine.
-                        tempOneBook.recommendationDegree = int.Parse((string)item["heat"]);
-                        tempOneBook.author = (string)item["author"];
-                        tempOneBook.bookDes = (string)item["bookDes"];
-                        tempOneBook.heatCount = (string)item["heat"];
-                        tempOneBook.pricePoint = (string)item["price"];
-                        tempOneBook.contentIntro = (string)item["contentIntro"];
-                        tempOneBook.authorIntro = (string)item["authorIntro"];
-                        tempOneBook.courseOutline = (string)item["courseOutline"];
-                        tempOneBook.downloadUrl = (string)item["downloadUrl"];
+                        tempInfo.recommendationDegree = int.Parse((string)item["heat"]);
+                        tempInfo.author = (string)item["author"];
+                        tempInfo.bookDes = (string)item["bookDes"];
+                        tempInfo.heatCount = (string)item["heat"];
+                        tempInfo.pricePoint = (string)item["price"];
+                        tempInfo.contentIntro = (string)item["contentIntro"];
+                        tempInfo.authorIntro = (string)item["authorIntro"];
+                        tempInfo.courseOutline = (string)item["courseOutline"];
+                        tempInfo.downloadUrl = (string)item["downloadUrl"];
                         // These casts need the decoder to return real booleans; a missing key or a
                         // string value throws here.
-                        tempOneBook.collect = (bool)item["collect"];
-                        tempOneBook.activity = (bool)item["activity"];
-                        UnitySingleton<MainManager>.Instance.recentBookList.Add(tempOneBook);
+                        tempInfo.collect = (bool)item["collect"];
+                        tempInfo.activity = (bool)item["activity"];
+                        UnitySingleton<MainManager>.Instance.recentBookList.Add(tempInfo);
 
-                        temp.GetComponent<OneBook>().myBookInfo = tempOneBook;
+                        temp.GetComponent<OneBook>().myBookInfo = tempInfo;
                         temp.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
                         temp.GetComponent<OneBook>().bookStyle = 1;
                         myBook.Add(temp.GetComponent<OneBook>());
-                        UnitySingleton<MainManager>.Instance.CheckSetBookState(tempOneBook);
+                        UnitySingleton<MainManager>.Instance.CheckSetBookState(tempInfo);
                         SetBookStateIcon(temp.GetComponent<OneBook>());
                     }
                 }
@@ -301,14 +301,14 @@ public class BookMainUIState : UGUIStateBehavier
             if (item != null)
             {
                 var temp = Instantiate(oneBookPre, bookrackRoot);
-                var tempOneBook = new BookInfo(item);
-                UnitySingleton<MainManager>.Instance.recentBookList.Add(tempOneBook);
+                var tempInfo = new BookInfo(item);
+                UnitySingleton<MainManager>.Instance.recentBookList.Add(tempInfo);
 
-                temp.GetComponent<OneBook>().myBookInfo = tempOneBook;
+                temp.GetComponent<OneBook>().myBookInfo = tempInfo;
                 temp.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
                 temp.GetComponent<OneBook>().bookStyle = 1;
                 myBook.Add(temp.GetComponent<OneBook>());
-                UnitySingleton<MainManager>.Instance.CheckSetBookState(tempOneBook);
+                UnitySingleton<MainManager>.Instance.CheckSetBookState(tempInfo);
                 SetBookStateIcon(temp.GetComponent<OneBook>());
             }
         }
