@@ -219,13 +219,13 @@ public class BookMainUIState : UGUIStateBehavier
         else if (www.isDone)
         {
             Debug.Log("www.text：" + www.text);
-            BookListData json = UnitySingleton<MainManager>.Instance.myDecoder.BookListDecoder(www.text);
+            BookListData bookListData = UnitySingleton<MainManager>.Instance.myDecoder.BookListDecoder(www.text);
 
             // When bizSucc is false no tiles are built, but CheckNeedDownload below still runs
             // against the previous recentBookList.
-            if (!json.bizSucc)
+            if (!bookListData.bizSucc)
             {
-                Debug.Log("服务器请求报错：" + json.errMsg);
+                Debug.Log("服务器请求报错：" + bookListData.errMsg);
             }
             else
             {
@@ -234,7 +234,7 @@ public class BookMainUIState : UGUIStateBehavier
                 // relies on index i matching in both lists.
                 UnitySingleton<MainManager>.Instance.recentBookList.Clear();
 
-                foreach (Hashtable item in json.listObject)
+                foreach (Hashtable item in bookListData.listObject)
                 {
                     if (item != null)
                     {
@@ -357,23 +357,23 @@ public class BookMainUIState : UGUIStateBehavier
     /// true shows the download mark only on books missing locally; false hides it only on books
     /// present locally; the other tiles are left as they are.
     /// </summary>
-    public void BookDownloadIcon(bool bol)
+    public void BookDownloadIcon(bool show)
     {
         for (var i = 0; i < myBook.Count; i++)
         {
-            if (bol)
+            if (show)
             {
                 if (!UnitySingleton<MainManager>.Instance.CheckLocalHasBook(myBook[i].myBookInfo.bookId))
                 {
-                    myBook[i].downloadImage.SetActive(bol);
-                    myBook[i].updateImage.SetActive(!bol);
+                    myBook[i].downloadImage.SetActive(show);
+                    myBook[i].updateImage.SetActive(!show);
                 }
             }
             else
             {
                 if (UnitySingleton<MainManager>.Instance.CheckLocalHasBook(myBook[i].myBookInfo.bookId))
                 {
-                    myBook[i].downloadImage.SetActive(bol);
+                    myBook[i].downloadImage.SetActive(show);
                 }
             }
         }
