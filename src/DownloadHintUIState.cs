@@ -120,27 +120,27 @@ public class DownloadHintUIState : UGUIStateBehavier {
 
     IEnumerator UpDateDownloadBook()
     {
-        WWWForm form2 = new WWWForm();
-        form2.AddField("bookId", UnitySingleton<MainManager>.Instance.curBookId);
+        WWWForm form = new WWWForm();
+        form.AddField("bookId", UnitySingleton<MainManager>.Instance.curBookId);
         // Only accounts with accountType above 0 send their userId; others send an empty one.
-        form2.AddField("userId", UnitySingleton<MainManager>.Instance.myUser.accountType > 0 ? UnitySingleton<MainManager>.Instance.myUser.userId : string.Empty);
-        form2.AddField("type", 0);
+        form.AddField("userId", UnitySingleton<MainManager>.Instance.myUser.accountType > 0 ? UnitySingleton<MainManager>.Instance.myUser.userId : string.Empty);
+        form.AddField("type", 0);
 
-        WWW www2 = new WWW(MainManager.downloadBooks, form2);
-        yield return www2;
-        if (www2.error != null)
+        WWW www = new WWW(MainManager.downloadBooks, form);
+        yield return www;
+        if (www.error != null)
         {
-            Debug.Log("failed to requet" + www2.error);
+            Debug.Log("failed to requet" + www.error);
         }
-        else if (www2.isDone)
+        else if (www.isDone)
         {
-            SuccessData mydata2 = UnitySingleton<MainManager>.Instance.myDecoder.SuccessDecoder(www2.text);
+            SuccessData mydata = UnitySingleton<MainManager>.Instance.myDecoder.SuccessDecoder(www.text);
             // A refused request starts nothing. From the store, flag the download, close the store
             // and enter BookMainUIState. From the main book screen, pop back and let that screen
             // start the download.
-            if (!mydata2.bizSucc)
+            if (!mydata.bizSucc)
             {
-                Debug.Log("服务器请求报错：" + mydata2.errMsg);
+                Debug.Log("服务器请求报错：" + mydata.errMsg);
             }
             else if (!isMainUI)
             {
@@ -167,7 +167,7 @@ public class DownloadHintUIState : UGUIStateBehavier {
 
         }
         // Runs on both success and failure, so the wait text never stays up.
-        www2.Dispose();
+        www.Dispose();
         UnitySingleton<UIManager>.Instance.myTipsPnael.HideWaitNatText();
     }
 
