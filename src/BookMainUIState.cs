@@ -174,7 +174,6 @@ public class BookMainUIState : UGUIStateBehavier
 
     public void GetDefaultBookList()
     {
-        var contentRect = bookrackRoot.GetComponent<RectTransform>();
         foreach (var item in UnitySingleton<MainManager>.Instance.defaultBookListData.bookList)
         {
             if (item != null)
@@ -229,7 +228,6 @@ public class BookMainUIState : UGUIStateBehavier
             }
             else
             {
-                var contentRect = bookrackRoot.GetComponent<RectTransform>();
                 // recentBookList is rebuilt in the same order as myBook, and WaitOneBookInfo
                 // relies on index i matching in both lists.
                 UnitySingleton<MainManager>.Instance.recentBookList.Clear();
@@ -294,7 +292,6 @@ public class BookMainUIState : UGUIStateBehavier
 
     private void GetLocalBook()
     {
-        var contentRect = bookrackRoot.GetComponent<RectTransform>();
         UnitySingleton<MainManager>.Instance.recentBookList.Clear();
         foreach (var item in UnitySingleton<MainManager>.Instance.myBookListData.bookList)
         {

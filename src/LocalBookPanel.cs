@@ -34,7 +34,6 @@ public class LocalBookPanel : MonoBehaviour
     void GenerateBook()
     {
    
-        RectTransform rect = bookMyBookRoot.GetComponent<RectTransform>();
         //游客模式
         if (MainManager.Instance.myUser.accountType == AccountType.Visitor)
         {
