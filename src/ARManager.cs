@@ -118,7 +118,7 @@ public class ARManager : UnitySingleton<ARManager>
             // The particle effect plays for 0.4 s before the model appears.
             yield return new WaitForSeconds(0.4f);
             Debug.Log("包里有这个预制体");
-            UnitySingleton<MainManager>.Instance.myTarget = Instantiate((curBookAB.LoadAsset(objectName) as GameObject), canvasNode) as GameObject;
+            UnitySingleton<MainManager>.Instance.myTarget = Instantiate(curBookAB.LoadAsset(objectName) as GameObject, canvasNode);
             // The bundle prefab must contain a ObbetiaARTarget in its children, or tat is null
             // and ConfigTargetUI throws.
             ObbetiaARTarget tat = UnitySingleton<MainManager>.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>();

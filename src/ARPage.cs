@@ -511,7 +511,7 @@ public class ARPage : UnitySingleton<ARPage>
                     }
                     // Restores normal animation speed in case play had paused it, if an Animator
                     // exists under the target.
-                    if ((bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+                    if (MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
                     {
                         MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
                     }
@@ -547,7 +547,7 @@ public class ARPage : UnitySingleton<ARPage>
                         Onclick_Play();
                     }
                     //检测动画组件是否挂载
-                    if ((bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+                    if (MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
                     {
                         MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
                     }
@@ -700,7 +700,7 @@ public class ARPage : UnitySingleton<ARPage>
                 break;
         }
         // A speed of 0 left by pausing the principle animation would freeze the next feature's animation.
-        if (PlayEvent != null && (bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+        if (PlayEvent != null && MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
         {
             MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
         }
