@@ -409,10 +409,8 @@ public class MyCompare : IComparer<string>
         {
             throw new ArgumentException("Parameters can't be null");
         }
-        string s1 = x as string;
-        string s2 = y as string;
-        char[] arr1 = s1.ToCharArray();
-        char[] arr2 = s2.ToCharArray();
+        char[] arr1 = x.ToCharArray();
+        char[] arr2 = y.ToCharArray();
         int i = 0, j = 0;
         // Digit runs are compared by numeric value, so "a2" sorts before "a10"; other characters
         // compare by their char code.
