@@ -119,10 +119,10 @@ public class ARManager : UnitySingleton<ARManager>
             yield return new WaitForSeconds(0.4f);
             Debug.Log("包里有这个预制体");
             UnitySingleton<MainManager>.Instance.myTarget = Instantiate(curBookAB.LoadAsset(objectName) as GameObject, canvasNode);
-            // The bundle prefab must contain a ObbetiaARTarget in its children, or tat is null
+            // The bundle prefab must contain a ObbetiaARTarget in its children, or target is null
             // and ConfigTargetUI throws.
-            ObbetiaARTarget tat = UnitySingleton<MainManager>.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>();
-            UnitySingleton<ARPage>.Instance.ConfigTargetUI(tat.playBtn, tat.isMultiplePrincipleAnimation, tat.openBtn, tat.infoBtn,tat.backgroundBtn, tat.assembleBtn,tat.anyCuttingBtn, tat.dropShadowBtn);
+            ObbetiaARTarget target = UnitySingleton<MainManager>.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>();
+            UnitySingleton<ARPage>.Instance.ConfigTargetUI(target.playBtn, target.isMultiplePrincipleAnimation, target.openBtn, target.infoBtn,target.backgroundBtn, target.assembleBtn,target.anyCuttingBtn, target.dropShadowBtn);
             //重置视角
             UnitySingleton<RotateControl>.Instance.ResetCamera();
         }
@@ -146,16 +146,16 @@ public class ARManager : UnitySingleton<ARManager>
         // The bundle stores the Vuforia .dat as "<bookId>.bytes", and it is written out as
         // "<bookId>.dat" beside the .xml, because the loader needs both files under the same base
         // name on disk.
-        TextAsset xmlPath = _ab.LoadAsset(_bookId + ".bytes") as TextAsset;
+        TextAsset datAsset = _ab.LoadAsset(_bookId + ".bytes") as TextAsset;
         string oldPath = Application.persistentDataPath;
-        string newPath = oldPath + "/" + _bookId + ".xml";
+        string xmlPath = oldPath + "/" + _bookId + ".xml";
         // Old files are deleted first so a previous copy of the same book is fully replaced.
-        if (System.IO.File.Exists(newPath)) { System.IO.File.Delete(newPath); }
-        System.IO.File.WriteAllBytes(newPath, tx.bytes);
+        if (System.IO.File.Exists(xmlPath)) { System.IO.File.Delete(xmlPath); }
+        System.IO.File.WriteAllBytes(xmlPath, tx.bytes);
 
-        string newPath2 = oldPath + "/" + _bookId + ".dat";
-        if (System.IO.File.Exists(newPath2)) { System.IO.File.Delete(newPath2); }
-        System.IO.File.WriteAllBytes(newPath2, xmlPath.bytes);
+        string datPath = oldPath + "/" + _bookId + ".dat";
+        if (System.IO.File.Exists(datPath)) { System.IO.File.Delete(datPath); }
+        System.IO.File.WriteAllBytes(datPath, datAsset.bytes);
 
         vuforiaLoadPath = Application.persistentDataPath + "/" + _bookId + ".xml";
         myVuforiaCom.enabled = true;
