@@ -769,9 +769,9 @@ public class ARPage : UnitySingleton<ARPage>
     /// </summary>
     public void ViewButtonImageFrame()
     {
-        foreach (GameObject episode in viewButImageFrame)
+        foreach (GameObject frame in viewButImageFrame)
         {
-            episode.SetActive(false);
+            frame.SetActive(false);
         }
     }
 
@@ -784,9 +784,9 @@ public class ARPage : UnitySingleton<ARPage>
         isAnyCuttingCatapule = !isAnyCuttingCatapule;
         if (isAnyCuttingCatapule)
         {
-            foreach (GameObject episode in viewButImageFrame)
+            foreach (GameObject frame in viewButImageFrame)
             {
-                episode.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
+                frame.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
             }
             // When opening, the buttons are activated before the offset animation starts, so they
             // are visible as they slide out.
@@ -797,9 +797,9 @@ public class ARPage : UnitySingleton<ARPage>
             // When closing, the animation flag is cleared first and the buttons are hidden next.
             // The highlights are then cleared, so reopening starts with no view selected.
             viewButImageFrame[0].transform.parent.parent.GetComponent<Animator>().SetBool("isOffset", isAnyCuttingCatapule);
-            foreach (GameObject episode in viewButImageFrame)
+            foreach (GameObject frame in viewButImageFrame)
             {
-                episode.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
+                frame.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
             }
             ViewButtonImageFrame();
         }
@@ -812,10 +812,10 @@ public class ARPage : UnitySingleton<ARPage>
     {
         // Every projection plane and its MaskUI child are switched together. Each plane must have
         // a child named MaskUI.
-        foreach (GameObject episode in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
+        foreach (GameObject plane in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
         {
-            episode.SetActive(bol);
-            episode.transform.Find("MaskUI").gameObject.SetActive(bol);
+            plane.SetActive(bol);
+            plane.transform.Find("MaskUI").gameObject.SetActive(bol);
         }
     }
 
@@ -901,9 +901,9 @@ public class ARPage : UnitySingleton<ARPage>
     }
     public void DSWMMatReset()
     {
-        foreach (GameObject episode in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
+        foreach (GameObject plane in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
         {
-            episode.GetComponent<DropShadow>().DSWireframeModelMatReset();
+            plane.GetComponent<DropShadow>().DSWireframeModelMatReset();
         }
     }
     public void DropShadowViewBtnImageClose()

@@ -15,13 +15,13 @@ public class ShowDetails : MonoBehaviour {
         // to set up.
         if (subpart.Length != 0)
         {
-            foreach (SubPart subdraw in subpart)
+            foreach (SubPart item in subpart)
             {
                 // Each listener passes its own button, and its index is looked up again on every
                 // click.
-                subdraw.hotpoint.onClick.AddListener(() => { ShowDetailsHotPoint(subdraw.hotpoint); });
-                subdraw.hotpoint.gameObject.SetActive(true);
-                subdraw.subObj.SetActive(false);
+                item.hotpoint.onClick.AddListener(() => { ShowDetailsHotPoint(item.hotpoint); });
+                item.hotpoint.gameObject.SetActive(true);
+                item.subObj.SetActive(false);
             }
         }
 	}
