@@ -511,7 +511,7 @@ public class ARPage : UnitySingleton<ARPage>
                     }
                     // Restores normal animation speed in case play had paused it, if an Animator
                     // exists under the target.
-                    if ((bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+                    if (MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
                     {
                         MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
                     }
@@ -547,7 +547,7 @@ public class ARPage : UnitySingleton<ARPage>
                         Onclick_Play();
                     }
                     //检测动画组件是否挂载
-                    if ((bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+                    if (MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
                     {
                         MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
                     }
@@ -700,7 +700,7 @@ public class ARPage : UnitySingleton<ARPage>
                 break;
         }
         // A speed of 0 left by pausing the principle animation would freeze the next feature's animation.
-        if (PlayEvent != null && (bool)MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
+        if (PlayEvent != null && MainManager.Instance.myTarget.GetComponentInChildren<Animator>())
         {
             MainManager.Instance.myTarget.GetComponentInChildren<Animator>().speed = 1f;
         }
@@ -769,9 +769,9 @@ public class ARPage : UnitySingleton<ARPage>
     /// </summary>
     public void ViewButtonImageFrame()
     {
-        foreach (GameObject episode in viewButImageFrame)
+        foreach (GameObject frame in viewButImageFrame)
         {
-            episode.SetActive(false);
+            frame.SetActive(false);
         }
     }
 
@@ -784,9 +784,9 @@ public class ARPage : UnitySingleton<ARPage>
         isAnyCuttingCatapule = !isAnyCuttingCatapule;
         if (isAnyCuttingCatapule)
         {
-            foreach (GameObject episode in viewButImageFrame)
+            foreach (GameObject frame in viewButImageFrame)
             {
-                episode.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
+                frame.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
             }
             // When opening, the buttons are activated before the offset animation starts, so they
             // are visible as they slide out.
@@ -797,9 +797,9 @@ public class ARPage : UnitySingleton<ARPage>
             // When closing, the animation flag is cleared first and the buttons are hidden next.
             // The highlights are then cleared, so reopening starts with no view selected.
             viewButImageFrame[0].transform.parent.parent.GetComponent<Animator>().SetBool("isOffset", isAnyCuttingCatapule);
-            foreach (GameObject episode in viewButImageFrame)
+            foreach (GameObject frame in viewButImageFrame)
             {
-                episode.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
+                frame.transform.parent.gameObject.SetActive(isAnyCuttingCatapule);
             }
             ViewButtonImageFrame();
         }
@@ -812,10 +812,10 @@ public class ARPage : UnitySingleton<ARPage>
     {
         // Every projection plane and its MaskUI child are switched together. Each plane must have
         // a child named MaskUI.
-        foreach (GameObject episode in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
+        foreach (GameObject plane in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
         {
-            episode.SetActive(bol);
-            episode.transform.Find("MaskUI").gameObject.SetActive(bol);
+            plane.SetActive(bol);
+            plane.transform.Find("MaskUI").gameObject.SetActive(bol);
         }
     }
 
@@ -901,9 +901,9 @@ public class ARPage : UnitySingleton<ARPage>
     }
     public void DSWMMatReset()
     {
-        foreach (GameObject episode in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
+        foreach (GameObject plane in MainManager.Instance.myTarget.GetComponentInChildren<ObbetiaARTarget>().dropShadowPlane)
         {
-            episode.GetComponent<DropShadow>().DSWireframeModelMatReset();
+            plane.GetComponent<DropShadow>().DSWireframeModelMatReset();
         }
     }
     public void DropShadowViewBtnImageClose()
