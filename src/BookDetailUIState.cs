@@ -105,11 +105,11 @@ public class BookDetailUIState : UGUIStateBehavier
 		{
 			buyBook.gameObject.SetActive(true);
 		}
-		else if (book.bookState == 0)
+		else if (book.bookState == BookState.NotDownload)
 		{
 			downBook.gameObject.SetActive(true);
 		}
-		else if (book.bookState == 1)
+		else if (book.bookState == BookState.Localized)
 		{
 			enterBook.gameObject.SetActive(true);
 		}

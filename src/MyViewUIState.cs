@@ -164,12 +164,12 @@ public class MyViewUIState : UGUIStateBehavier
     /// </summary>
     public void SetBookStateIcon(OneBook _oneBook)
     {
-        if (_oneBook.myBookInfo.bookState == 0)
+        if (_oneBook.myBookInfo.bookState == BookState.NotDownload)
         {
             _oneBook.downloadImage.SetActive(true);
             _oneBook.updateImage.SetActive(false);
         }
-        else if (_oneBook.myBookInfo.bookState == 1)
+        else if (_oneBook.myBookInfo.bookState == BookState.Localized)
         {
             _oneBook.downloadImage.SetActive(false);
             _oneBook.updateImage.SetActive(false);

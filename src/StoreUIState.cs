@@ -394,12 +394,12 @@ public class StoreUIState : UGUIStateBehavier
     public void SetBookStateIcon(OneBook _oneBook)
     {
         //未命名 0 未下载、未解压 1 已下载、已解压 2 有更新
-        if (_oneBook.myBookInfo.bookState == 0)
+        if (_oneBook.myBookInfo.bookState == BookState.NotDownload)
         {
             _oneBook.downloadImage.SetActive(true);
             _oneBook.updateImage.SetActive(false);
         }
-        else if (_oneBook.myBookInfo.bookState == 1)
+        else if (_oneBook.myBookInfo.bookState == BookState.Localized)
         {
             _oneBook.downloadImage.SetActive(false);
             _oneBook.updateImage.SetActive(false);
