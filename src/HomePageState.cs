@@ -182,7 +182,7 @@ public class HomePageState : UGUIStateBehavier
                         }
                         tempGame.GetComponent<OneBook>().myBookInfo = temInfo;
                         tempGame.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                        tempGame.GetComponent<OneBook>().bookStyle = 2;
+                        tempGame.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                         tempGame.GetComponent<OneBook>().downloadImage.SetActive(false);
                         tempGame.GetComponent<OneBook>().updateImage.SetActive(false);
                         books.Add(tempGame.GetComponent<OneBook>());

@@ -131,7 +131,7 @@ public class MyViewUIState : UGUIStateBehavier
                         tempGame.GetComponent<OneBook>().myBookInfo = temInfo;
 
                         tempGame.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                        tempGame.GetComponent<OneBook>().bookStyle = 2;
+                        tempGame.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
 
                         tempGame.GetComponent<OneBook>().downloadImage.SetActive(false);
                         tempGame.GetComponent<OneBook>().updateImage.SetActive(false);

@@ -105,7 +105,7 @@ public class SchoolDistrictUIState : UGUIStateBehavier
                         }
                         oneBookController.GetComponent<OneBook>().myBookInfo = newBookInfo;
                         oneBookController.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                        oneBookController.GetComponent<OneBook>().bookStyle = 2;
+                        oneBookController.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                         oneBookController.GetComponent<OneBook>().downloadImage.SetActive(false);
                         oneBookController.GetComponent<OneBook>().updateImage.SetActive(false);
                         books.Add(oneBookController.GetComponent<OneBook>());

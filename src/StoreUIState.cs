@@ -192,7 +192,7 @@ public class StoreUIState : UGUIStateBehavier
                         go.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
                         // bookStyle 2 selects the store layout in OneBook.Start. It must be set
                         // before Start runs on the next frame.
-                        go.GetComponent<OneBook>().bookStyle = 2;
+                        go.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                         //不需要显示下载相关图标
                         go.GetComponent<OneBook>().downloadImage.SetActive(false);
                         go.GetComponent<OneBook>().updateImage.SetActive(false);
@@ -317,7 +317,7 @@ public class StoreUIState : UGUIStateBehavier
 
                             go2.GetComponent<OneBook>().myBookInfo = bookInfo;
                             go2.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                            go2.GetComponent<OneBook>().bookStyle = 2;
+                            go2.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                             //不需要显示下载相关图标
                             go2.GetComponent<OneBook>().downloadImage.SetActive(false);
                             go2.GetComponent<OneBook>().updateImage.SetActive(false);
