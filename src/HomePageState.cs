@@ -311,7 +311,7 @@ public class HomePageState : UGUIStateBehavier
     public void Onclick_StoreBtn()
     {
         // Both branches go to the store. Account type 0 also sets the login UI flag first.
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
             
