@@ -284,7 +284,7 @@ public class StoreUIState : UGUIStateBehavier
                         {
                             print("书籍列表：" + hashtable["bookName"]);
 
-                            GameObject go2 = Instantiate(oneBookPre, holder.transform);
+                            GameObject bookObj = Instantiate(oneBookPre, holder.transform);
                             BookInfo bookInfo = new BookInfo();
                             bookInfo.bookId = (string)hashtable["bookId"];
                             bookInfo.bookName = (string)hashtable["bookName"];
@@ -311,17 +311,17 @@ public class StoreUIState : UGUIStateBehavier
                             }
                             else
                             {
-                                Destroy(go2);
+                                Destroy(bookObj);
                                 continue;
                             }
 
-                            go2.GetComponent<OneBook>().myBookInfo = bookInfo;
-                            go2.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                            go2.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
+                            bookObj.GetComponent<OneBook>().myBookInfo = bookInfo;
+                            bookObj.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
+                            bookObj.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                             //不需要显示下载相关图标
-                            go2.GetComponent<OneBook>().downloadImage.SetActive(false);
-                            go2.GetComponent<OneBook>().updateImage.SetActive(false);
-                            books.Add(go2.GetComponent<OneBook>());
+                            bookObj.GetComponent<OneBook>().downloadImage.SetActive(false);
+                            bookObj.GetComponent<OneBook>().updateImage.SetActive(false);
+                            books.Add(bookObj.GetComponent<OneBook>());
                             MainManager.Instance.StoreCheckSetBookState(bookInfo);
                         }
 
