@@ -34,7 +34,7 @@ public class MyBuyUIState : UGUIStateBehavier{
         // retries. After records arrive, they are not refreshed.
         if (myChargeBuy.Count==0)
         {
-            CheckMyRechargePay();
+            CheckMyChargeBuy();
         }
         else
         {
@@ -55,15 +55,15 @@ public class MyBuyUIState : UGUIStateBehavier{
         UIFSM.Trigger("BackToUser");
     }
 
-    private void CheckMyRechargePay()
+    private void CheckMyChargeBuy()
     {
         // userId is appended as a query parameter without escaping.
         WWW www = new WWW(MainManager.myChargeBuyUrl + "?userId=" + UnitySingleton<MainManager>.Instance.myUser.userId);
         Debug.Log(MainManager.myChargeBuyUrl + "?userId=" + UnitySingleton<MainManager>.Instance.myUser.userId);
-        StartCoroutine(ShowMyChargePay(www));
+        StartCoroutine(ShowMyChargeBuy(www));
     }
 
-    IEnumerator ShowMyChargePay(WWW www)
+    IEnumerator ShowMyChargeBuy(WWW www)
     {
         yield return www;
         Debug.Log(www.text);
