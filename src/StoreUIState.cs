@@ -256,17 +256,17 @@ public class StoreUIState : UGUIStateBehavier
         else if (www.isDone)
         {
             print("www.text：" + www.text);
-            PulisherData bookListData = MainManager.Instance.myDecoder.JsonPulisherDecoder(www.text);
-            if (!bookListData.bizSucc)
+            PulisherData publisherData = MainManager.Instance.myDecoder.JsonPulisherDecoder(www.text);
+            if (!publisherData.bizSucc)
             {
-                print("服务器请求报错：" + bookListData.errMsg);
+                print("服务器请求报错：" + publisherData.errMsg);
             }
             else
             {
-                foreach (string key in bookListData.obj.Keys)
+                foreach (string key in publisherData.obj.Keys)
                 {
 
-                    if (bookListData.obj[key] != null)
+                    if (publisherData.obj[key] != null)
                     {
 
                         GameObject go = Instantiate(publisher, root);//绑定出版社组件
@@ -280,7 +280,7 @@ public class StoreUIState : UGUIStateBehavier
 
                         // The cast with `as` yields null if the value is not an ArrayList, and
                         // foreach over null throws.
-                        foreach (Hashtable hashtable in bookListData.obj[key] as ArrayList)
+                        foreach (Hashtable hashtable in publisherData.obj[key] as ArrayList)
                         {
                             print("书籍列表：" + hashtable["bookName"]);
 
