@@ -82,7 +82,6 @@ public class SearchUIState : UGUIStateBehavier {
             }
             else
             {
-                RectTransform rootTrans = bookSearchRoot.GetComponent<RectTransform>();
                 // The previous results are destroyed before new ones are added, so repeated
                 // searches do not stack; their pending cover loads are stopped first, as on exit.
                 BookDataManager.Instance.StopAllCoroutines();
