@@ -182,7 +182,7 @@ public class HomePageState : UGUIStateBehavier
                         }
                         tempGame.GetComponent<OneBook>().myBookInfo = temInfo;
                         tempGame.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                        tempGame.GetComponent<OneBook>().bookStyle = 2;
+                        tempGame.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                         tempGame.GetComponent<OneBook>().downloadImage.SetActive(false);
                         tempGame.GetComponent<OneBook>().updateImage.SetActive(false);
                         books.Add(tempGame.GetComponent<OneBook>());
@@ -311,7 +311,7 @@ public class HomePageState : UGUIStateBehavier
     public void Onclick_StoreBtn()
     {
         // Both branches go to the store. Account type 0 also sets the login UI flag first.
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 0)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.Visitor)
         {
             UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
             

@@ -192,7 +192,7 @@ public class StoreUIState : UGUIStateBehavier
                         go.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
                         // bookStyle 2 selects the store layout in OneBook.Start. It must be set
                         // before Start runs on the next frame.
-                        go.GetComponent<OneBook>().bookStyle = 2;
+                        go.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                         //不需要显示下载相关图标
                         go.GetComponent<OneBook>().downloadImage.SetActive(false);
                         go.GetComponent<OneBook>().updateImage.SetActive(false);
@@ -256,17 +256,17 @@ public class StoreUIState : UGUIStateBehavier
         else if (www.isDone)
         {
             print("www.text：" + www.text);
-            PulisherData bookListData = MainManager.Instance.myDecoder.JsonPulisherDecoder(www.text);
-            if (!bookListData.bizSucc)
+            PulisherData publisherData = MainManager.Instance.myDecoder.JsonPulisherDecoder(www.text);
+            if (!publisherData.bizSucc)
             {
-                print("服务器请求报错：" + bookListData.errMsg);
+                print("服务器请求报错：" + publisherData.errMsg);
             }
             else
             {
-                foreach (string key in bookListData.obj.Keys)
+                foreach (string key in publisherData.obj.Keys)
                 {
 
-                    if (bookListData.obj[key] != null)
+                    if (publisherData.obj[key] != null)
                     {
 
                         GameObject go = Instantiate(publisher, root);//绑定出版社组件
@@ -280,11 +280,11 @@ public class StoreUIState : UGUIStateBehavier
 
                         // The cast with `as` yields null if the value is not an ArrayList, and
                         // foreach over null throws.
-                        foreach (Hashtable hashtable in bookListData.obj[key] as ArrayList)
+                        foreach (Hashtable hashtable in publisherData.obj[key] as ArrayList)
                         {
                             print("书籍列表：" + hashtable["bookName"]);
 
-                            GameObject go2 = Instantiate(oneBookPre, holder.transform);
+                            GameObject bookObj = Instantiate(oneBookPre, holder.transform);
                             BookInfo bookInfo = new BookInfo();
                             bookInfo.bookId = (string)hashtable["bookId"];
                             bookInfo.bookName = (string)hashtable["bookName"];
@@ -311,17 +311,17 @@ public class StoreUIState : UGUIStateBehavier
                             }
                             else
                             {
-                                Destroy(go2);
+                                Destroy(bookObj);
                                 continue;
                             }
 
-                            go2.GetComponent<OneBook>().myBookInfo = bookInfo;
-                            go2.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
-                            go2.GetComponent<OneBook>().bookStyle = 2;
+                            bookObj.GetComponent<OneBook>().myBookInfo = bookInfo;
+                            bookObj.GetComponent<OneBook>().ClickEvent = OnClickOneBook;
+                            bookObj.GetComponent<OneBook>().bookStyle = BookStyle.SearchStyle;
                             //不需要显示下载相关图标
-                            go2.GetComponent<OneBook>().downloadImage.SetActive(false);
-                            go2.GetComponent<OneBook>().updateImage.SetActive(false);
-                            books.Add(go2.GetComponent<OneBook>());
+                            bookObj.GetComponent<OneBook>().downloadImage.SetActive(false);
+                            bookObj.GetComponent<OneBook>().updateImage.SetActive(false);
+                            books.Add(bookObj.GetComponent<OneBook>());
                             MainManager.Instance.StoreCheckSetBookState(bookInfo);
                         }
 
@@ -394,12 +394,12 @@ public class StoreUIState : UGUIStateBehavier
     public void SetBookStateIcon(OneBook _oneBook)
     {
         //未命名 0 未下载、未解压 1 已下载、已解压 2 有更新
-        if (_oneBook.myBookInfo.bookState == 0)
+        if (_oneBook.myBookInfo.bookState == BookState.NotDownload)
         {
             _oneBook.downloadImage.SetActive(true);
             _oneBook.updateImage.SetActive(false);
         }
-        else if (_oneBook.myBookInfo.bookState == 1)
+        else if (_oneBook.myBookInfo.bookState == BookState.Localized)
         {
             _oneBook.downloadImage.SetActive(false);
             _oneBook.updateImage.SetActive(false);
