@@ -368,12 +368,12 @@ public class LoginUIState : UGUIStateBehavier {
             {
 
 
-                ReturnData tt = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+                ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
 
-                if (tt.bizSucc == false)
+                if (returnData.bizSucc == false)
                 {
-                    Debug.Log("服务器请求报错：" + tt.errMsg);
-                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + tt.errMsg);
+                    Debug.Log("服务器请求报错：" + returnData.errMsg);
+                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + returnData.errMsg);
                     UnitySingleton<MainManager>.Instance.myUser.accountType = AccountType.Visitor;
 
                     Debug.Log("22");
@@ -383,10 +383,10 @@ public class LoginUIState : UGUIStateBehavier {
                 else
                 {
                     UnitySingleton<MainManager>.Instance.myUser.accountType = AccountType.Normal;
-                    UnitySingleton<MainManager>.Instance.myUser.cell = tt.obj["cell"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.cell = returnData.obj["cell"].ToString();
                     Debug.Log("手机号：" + UnitySingleton<MainManager>.Instance.myUser.cell);
-                    UnitySingleton<MainManager>.Instance.myUser.userId = tt.obj["usrId"].ToString();
-                    UnitySingleton<MainManager>.Instance.myUser.userName = tt.obj["userName"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.userId = returnData.obj["usrId"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.userName = returnData.obj["userName"].ToString();
 
                     UIFSM.Trigger("LoginSuccess");
                     Singleton<DataStatisticsManager>.Instance.UploaduserAppRecord();
@@ -465,22 +465,22 @@ public class LoginUIState : UGUIStateBehavier {
             if (www.isDone)
             {
 
-                ReturnData tt = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+                ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
 
-                if (tt.bizSucc == false)
+                if (returnData.bizSucc == false)
                 {
-                    Debug.Log("服务器请求报错：" + tt.errMsg);
-                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + tt.errMsg);
+                    Debug.Log("服务器请求报错：" + returnData.errMsg);
+                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + returnData.errMsg);
 
 
                 }
                 else
                 {
                     UnitySingleton<MainManager>.Instance.myUser.accountType = AccountType.WeChat;
-                    UnitySingleton<MainManager>.Instance.myUser.userId = tt.obj["usrId"].ToString();
-                    UnitySingleton<MainManager>.Instance.myUser.userName = tt.obj["userName"].ToString();
-                    UnitySingleton<MainManager>.Instance.myUser.headUrl = tt.obj["headUrl"].ToString();
-                    UnitySingleton<MainManager>.Instance.myUser.cell = tt.obj["cell"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.userId = returnData.obj["usrId"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.userName = returnData.obj["userName"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.headUrl = returnData.obj["headUrl"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.cell = returnData.obj["cell"].ToString();
                     UIFSM.Trigger("LoginSuccess");
 
                     Debug.Log("33");
@@ -537,17 +537,17 @@ public class LoginUIState : UGUIStateBehavier {
             {
 
 
-                ReturnData tt = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+                ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
 
-                if (tt.bizSucc == false)
+                if (returnData.bizSucc == false)
                 {
-                    Debug.Log("服务器请求报错：" + tt.errMsg);
-                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + tt.errMsg);
+                    Debug.Log("服务器请求报错：" + returnData.errMsg);
+                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + returnData.errMsg);
 
                 }
                 else
                 {
-                    UnitySingleton<MainManager>.Instance.myUser.cell = tt.obj["cell"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.cell = returnData.obj["cell"].ToString();
                     Debug.Log("手机号：" + UnitySingleton<MainManager>.Instance.myUser.cell);
 
 

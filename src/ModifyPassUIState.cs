@@ -153,11 +153,11 @@ public class ModifyPassUIState : UGUIStateBehavier {
         {
             if (www.isDone)
             {
-                ReturnData tt = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
-                if (tt.bizSucc == false)
+                ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+                if (returnData.bizSucc == false)
                 {
-                    Debug.Log("服务器请求报错：" + tt.errMsg);
-                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + tt.errMsg);
+                    Debug.Log("服务器请求报错：" + returnData.errMsg);
+                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + returnData.errMsg);
                 }
                 else
                 {

@@ -51,18 +51,18 @@ public class OrangeIntroUIState : UGUIStateBehavier {
             if (www.isDone)
             {
                 Debug.Log("www.text：" + www.text);
-                ReturnData tt = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
-                if (tt.bizSucc == false)
+                ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+                if (returnData.bizSucc == false)
                 {
-                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("服务器请求报错：" + tt.errMsg);
+                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("服务器请求报错：" + returnData.errMsg);
                 }
                 else
                 {
                     //needUpdate为true时有新版本，显示最新版本号
-                    if ((bool)tt.obj["needUpdate"])
+                    if ((bool)returnData.obj["needUpdate"])
                     {
                         versionText.text = "当前版本号:" + Application.version +
-                            "\n\n" + "最新版本号:" + tt.obj["versionNum"].ToString();
+                            "\n\n" + "最新版本号:" + returnData.obj["versionNum"].ToString();
                     }
                     else
                     {

@@ -185,17 +185,17 @@ public class RegisterUIState : UGUIStateBehavier {
             if (www.isDone)
             {
                 Debug.Log(www.text);
-                ReturnData tt = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
-                if (tt.bizSucc == false)
+                ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+                if (returnData.bizSucc == false)
                 {
-                    Debug.Log("服务器请求报错：" + tt.errMsg);
-                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + tt.errMsg);
+                    Debug.Log("服务器请求报错：" + returnData.errMsg);
+                    UnitySingleton<UIManager>.Instance.myTipsPnael.ShowErrorTips("服务器请求报错：" + returnData.errMsg);
                 }
                 else
                 {
-                    UnitySingleton<MainManager>.Instance.myUser.cell = tt.obj["cell"].ToString();
-                    UnitySingleton<MainManager>.Instance.myUser.userId = tt.obj["usrId"].ToString();
-                    UnitySingleton<MainManager>.Instance.myUser.userName = tt.obj["userName"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.cell = returnData.obj["cell"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.userId = returnData.obj["usrId"].ToString();
+                    UnitySingleton<MainManager>.Instance.myUser.userName = returnData.obj["userName"].ToString();
                     UIFSM.Trigger("RegisterSuccess");
                     Singleton<DataStatisticsManager>.Instance.UploaduserLoginLog("0");
                     UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("注册成功");
