@@ -63,7 +63,7 @@ public class APPSettingUIState : UGUIStateBehavier {
         UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
         // Auto-login is turned off so the next launch shows the login screen.
         PlayerPrefs.SetString("AutoLogin", "false");
-        UnitySingleton<MainManager>.Instance.myUser.accountType = 0;
+        UnitySingleton<MainManager>.Instance.myUser.accountType = AccountType.Visitor;
         UIFSM.Trigger("GoLogin");
         // The other main screens are exited directly so none stays visible behind the login
         // screen.

@@ -51,7 +51,7 @@ public class PersonalCenterState : UGUIStateBehavier {
     public override void OnEnter(string prevState) {
         gameObject.SetActive(true);
         //用户信息
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 2) {
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.WeChat) {
             Singleton<BookDataManager>.Instance.SetAsyncImage(UnitySingleton<MainManager>.Instance.myUser.headUrl, userImg);
             userNameText.text = UnitySingleton<MainManager>.Instance.myUser.userName.Length > 5 ? UnitySingleton<MainManager>.Instance.myUser.userName.Substring(0, 5) + "..." : UnitySingleton<MainManager>.Instance.myUser.userName;
         } else {
@@ -124,7 +124,7 @@ public class PersonalCenterState : UGUIStateBehavier {
         UnitySingleton<UIManager>.Instance.myLoginUIState.showLoginUI = true;
         PlayerPrefs.SetString("AutoLogin", "false");
 
-        UnitySingleton<MainManager>.Instance.myUser.accountType = 0;
+        UnitySingleton<MainManager>.Instance.myUser.accountType = AccountType.Visitor;
         UIFSM.Trigger("GoLogin");
         UnitySingleton<UIManager>.Instance.myHomePageState.OnExit("LoginUIState");
         UnitySingleton<UIManager>.Instance.myBookMainUIState.OnExit("LoginUIState");

@@ -48,7 +48,7 @@ public class UserUIState : UGUIStateBehavier
         this.gameObject.SetActive(true);
         // Account type 2 shows the remote avatar and a name cut to 5 characters plus "...". Other
         // types show the default image and a masked name.
-        if (UnitySingleton<MainManager>.Instance.myUser.accountType == 2)
+        if (UnitySingleton<MainManager>.Instance.myUser.accountType == AccountType.WeChat)
         {
             Singleton<BookDataManager>.Instance.SetAsyncImage(UnitySingleton<MainManager>.Instance.myUser.headUrl, userImg);
             userNameText.text = UnitySingleton<MainManager>.Instance.myUser.userName.Length > 5 ? UnitySingleton<MainManager>.Instance.myUser.userName.Substring(0, 5) + "..." : UnitySingleton<MainManager>.Instance.myUser.userName;
@@ -121,7 +121,7 @@ public class UserUIState : UGUIStateBehavier
         PlayerPrefs.SetString("AutoLogin", "false");
         // Account type 0 is what ActiveBookUIState reads as signed out: it then sends an empty
         // userId.
-        UnitySingleton<MainManager>.Instance.myUser.accountType = 0;
+        UnitySingleton<MainManager>.Instance.myUser.accountType = AccountType.Visitor;
         UIFSM.Trigger("Bookrack");
         UnitySingleton<UIManager>.Instance.myTipsPnael.ShowTip("退出登录成功");
     }
