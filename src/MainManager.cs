@@ -181,9 +181,9 @@ public class MainManager : UnitySingleton<MainManager>
             {
                 if (myBookListData.bookList[i].bookId == _bookInfo.bookId)
                 {
-                    string tempdownloadUrl = _bookInfo.downloadUrl.Remove(0, "http://203.0.113.10:8080/book/".Length);
-                    tempdownloadUrl = tempdownloadUrl.Remove(tempdownloadUrl.Length - ".u3d".Length, ".u3d".Length);
-                    if (myBookListData.bookList[i].bookMd5 != tempdownloadUrl)
+                    string tempMd5 = _bookInfo.downloadUrl.Remove(0, "http://203.0.113.10:8080/book/".Length);
+                    tempMd5 = tempMd5.Remove(tempMd5.Length - ".u3d".Length, ".u3d".Length);
+                    if (myBookListData.bookList[i].bookMd5 != tempMd5)
                     {
                         _bookInfo.bookState = (int)BookStateTag._DownloadedButOld;
                     }
@@ -225,9 +225,9 @@ public class MainManager : UnitySingleton<MainManager>
             {
                 if (myBookListData.bookList[i].bookId == _bookInfo.bookId)
                 {
-                    string tempdownloadUrl = _bookInfo.downloadUrl.Remove(0, "http://203.0.113.10:8080/book/".Length);
-                    tempdownloadUrl = tempdownloadUrl.Remove(tempdownloadUrl.Length - ".u3d".Length, ".u3d".Length);
-                    if (myBookListData.bookList[i].bookMd5 != tempdownloadUrl)
+                    string tempMd5 = _bookInfo.downloadUrl.Remove(0, "http://203.0.113.10:8080/book/".Length);
+                    tempMd5 = tempMd5.Remove(tempMd5.Length - ".u3d".Length, ".u3d".Length);
+                    if (myBookListData.bookList[i].bookMd5 != tempMd5)
                     {
                         _bookInfo.bookState = (int)BookStateTag._DownloadedButOld;
                     }
