@@ -152,8 +152,7 @@ public class PersonalCenterState : UGUIStateBehavier {
         }
         else if (www.isDone)
         {
-            ReturnData returnData = new ReturnData();
-            returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
+            ReturnData returnData = UnitySingleton<MainManager>.Instance.myDecoder.JsonSimpleDecoder(www.text);
             if (!returnData.bizSucc)
             {
                 Debug.Log("服务器请求报错：" + returnData.errMsg);
