@@ -40,7 +40,7 @@ static class AccountSteps
     }
 }
 
-/// <summary>Phone and WeChat login, auto-login, binding a phone, sign-out.</summary>
+/// <summary>Job 2: phone and WeChat login, auto-login, binding a phone, sign-out.</summary>
 public class LoginTests
 {
     [Fact]
@@ -116,7 +116,7 @@ public class LoginTests
     }
 }
 
-/// <summary>Password change and registration by SMS, the agreement screens.</summary>
+/// <summary>Job 3: password change and registration by SMS, the agreement screens.</summary>
 public class SmsAccountTests
 {
     const string SmsScreen = "SMSUIState";
@@ -198,7 +198,7 @@ public class SmsAccountTests
     }
 }
 
-/// <summary>QR scan login.</summary>
+/// <summary>Job 10: QR scan login.</summary>
 public class ScanLoginTests
 {
     [Fact]
@@ -272,7 +272,7 @@ public class ScanLoginTests
     }
 }
 
-/// <summary>Tips, confirm dialog, download and wait panels, statistics.</summary>
+/// <summary>Job 11: tips, confirm dialog, download and wait panels, statistics.</summary>
 public class TipsPanelTests
 {
     const string DetailOfBook10001 = "send \"Canvas/HomePageState/newestBookRecommendedRoot/BookItem(Clone)[4]\" OnClickOneBook";

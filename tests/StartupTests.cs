@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>The update check at start-up.</summary>
+/// <summary>Job 1: the update check at start-up.</summary>
 public class StartupTests
 {
     [Fact]
